@@ -1,0 +1,13 @@
+// Stand-in for UnityEngine's Debug: log lines go to the standard error stream.
+using System;
+
+namespace UnityEngine
+{
+    public static class Debug
+    {
+        public static void Log(object message) { Console.Error.WriteLine(message); }
+        public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
+        public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
+        internal static void LogException(Exception e) { Console.Error.WriteLine("Exception: " + e); }
+    }
+}

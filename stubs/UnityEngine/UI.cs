@@ -1,0 +1,121 @@
+// Stand-in for UnityEngine.UI: graphics keep colour, text and sprite; controls keep their value and raise their events when it changes.
+using System;
+using System.Collections.Generic;
+using UnityEngine.Events;
+
+namespace UnityEngine.UI
+{
+    public class Graphic : MonoBehaviour
+    {
+        public Color color = Color.white;
+        public RectTransform rectTransform { get { return transform as RectTransform; } }
+    }
+
+    public class MaskableGraphic : Graphic { }
+
+    public class Text : MaskableGraphic
+    {
+        public string text = "";
+    }
+
+    public class Image : MaskableGraphic
+    {
+        public Sprite sprite;
+
+        public void SetNativeSize()
+        {
+            if (sprite != null && rectTransform != null) rectTransform.sizeDelta = new Vector2(sprite.rect.width, sprite.rect.height);
+        }
+    }
+
+    public class Selectable : MonoBehaviour
+    {
+        public bool interactable = true;
+    }
+
+    public class Button : Selectable
+    {
+        public class ButtonClickedEvent : UnityEvent { }
+        public ButtonClickedEvent onClick = new ButtonClickedEvent();
+    }
+
+    public class Toggle : Selectable
+    {
+        public class ToggleEvent : UnityEvent<bool> { }
+        public ToggleEvent onValueChanged = new ToggleEvent();
+        bool m_IsOn;
+
+        public bool isOn
+        {
+            get { return m_IsOn; }
+            set
+            {
+                if (m_IsOn == value) return;
+                m_IsOn = value;
+                onValueChanged.Invoke(value);
+            }
+        }
+    }
+
+    public class Slider : Selectable
+    {
+        public class SliderEvent : UnityEvent<float> { }
+        public SliderEvent onValueChanged = new SliderEvent();
+        public float minValue, maxValue = 1f;
+        float m_Value;
+
+        public float value
+        {
+            get { return m_Value; }
+            set
+            {
+                float v = Math.Clamp(value, Math.Min(minValue, maxValue), Math.Max(minValue, maxValue));
+                if (m_Value == v) return;
+                m_Value = v;
+                onValueChanged.Invoke(v);
+            }
+        }
+    }
+
+    public class Dropdown : Selectable
+    {
+        public class OptionData
+        {
+            public string text;
+            public OptionData(string text) { this.text = text; }
+        }
+        public class DropdownEvent : UnityEvent<int> { }
+        public DropdownEvent onValueChanged = new DropdownEvent();
+        public List<OptionData> options = new List<OptionData>();
+        int m_Value;
+
+        // As the engine does: ignored when unchanged or when there are no options.
+        public int value
+        {
+            get { return m_Value; }
+            set
+            {
+                if (value == m_Value || options.Count == 0) return;
+                m_Value = Math.Clamp(value, 0, options.Count - 1);
+                onValueChanged.Invoke(m_Value);
+            }
+        }
+    }
+
+    public class InputField : Selectable
+    {
+        public string text = "";
+    }
+
+    public class ScrollRect : MonoBehaviour
+    {
+        public float verticalNormalizedPosition;
+    }
+
+    public class GridLayoutGroup : MonoBehaviour { }
+
+    public class CanvasScaler : MonoBehaviour
+    {
+        public float matchWidthOrHeight;
+    }
+}

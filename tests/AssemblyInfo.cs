@@ -1,0 +1,2 @@
+// The game keeps singletons in statics: tests run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
