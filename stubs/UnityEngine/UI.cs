@@ -112,7 +112,22 @@ namespace UnityEngine.UI
         public float verticalNormalizedPosition;
     }
 
-    public class GridLayoutGroup : MonoBehaviour { }
+    // While enabled it places its active children each frame, top to bottom from its origin, each taking its own height.
+    public class GridLayoutGroup : MonoBehaviour
+    {
+        void LateUpdate()
+        {
+            float y = 0f;
+            foreach (Transform child in transform.children.ToArray())
+            {
+                if (!child.gameObject.activeSelf) continue;
+                RectTransform rect = child as RectTransform;
+                float h = rect != null ? rect.sizeDelta.y : 0f;
+                child.localPosition = new Vector3(0f, y - h / 2f, 0f);
+                y -= h;
+            }
+        }
+    }
 
     public class CanvasScaler : MonoBehaviour
     {
