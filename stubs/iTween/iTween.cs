@@ -141,7 +141,7 @@ public class iTween : MonoBehaviour
 
     Vector3 Vector3Arg(string key, Vector3 current)
     {
-        if (tweenArguments.Contains(key)) return (Vector3)tweenArguments[key];
+        if (tweenArguments.Contains(key)) return tweenArguments[key] is Transform ? ((Transform)tweenArguments[key]).position : (Vector3)tweenArguments[key];
         if (tweenArguments.Contains("x")) current.x = (float)tweenArguments["x"];
         if (tweenArguments.Contains("y")) current.y = (float)tweenArguments["y"];
         if (tweenArguments.Contains("z")) current.z = (float)tweenArguments["z"];
