@@ -1,6 +1,8 @@
-// The start: does the engine's part for the game's first scenes (language select, then Reminder), runs them and
-// prints what the screen would show.
+// The start: does the engine's part for the game's first scenes (language select, then Reminder and Title), runs
+// them and prints what the screen would show.
 using System;
+using System.Reflection;
+using Fungus;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -11,6 +13,7 @@ static class Program
 
     static readonly System.Collections.Generic.List<Toggle> toggles = new System.Collections.Generic.List<Toggle>();
     static Reminder reminder;
+    static TitleController title;
 
     static void Main(string[] args)
     {
@@ -39,6 +42,16 @@ static class Program
 
         // The intro animation's end event.
         ((IntroController)UnityEngine.Object.FindObjectOfType(typeof(IntroController))).OnAnimeEnd();
+        Host.Frame();
+        Host.Frame();
+        PrintTitle(true);
+
+        // The player opens the chapter select and picks chapter 1; the StoryStart block ends by calling LoadScene.
+        title.GameStartButton();
+        PrintTitle(false);
+        MyEventManager.TriggerEvent("Story1");
+        Console.WriteLine("Title | StoryStart ran: " + title.GetComponent<Flowchart>().FindBlock("StoryStart").ExecutionCount);
+        title.LoadScene();
         Host.Frame();
     }
 
@@ -80,6 +93,74 @@ static class Program
             reminder = new GameObject("Reminder").AddComponent<Reminder>();
             reminder.reminder = new GameObject("ReminderText").AddComponent<Text>();
             new GameObject("Intro").AddComponent<IntroController>().nextscene = "Title";
+        }
+        else if (name == "Title")
+        {
+            BuildTitle();
+        }
+    }
+
+    // The title scene: its flowchart, the title music, and an object for each panel, badge, selector and logo the
+    // scripts name (panels and selectors hidden until opened). The logo switcher starts first, so that it hears the
+    // title's language change.
+    static void BuildTitle()
+    {
+        new GameObject("MyEventManager").AddComponent<MyEventManager>();
+        FungusManager.Instance.MusicManager.GetComponent<AudioSource>().clip = new AudioClip { length = 120f };
+        LocalazationController logos = new GameObject("Localazation").AddComponent<LocalazationController>();
+        logos.CastObj = new GameObject("Cast").AddComponent<Image>();
+        GameObject obj = new GameObject("Title");
+        obj.SetActive(false);
+        obj.AddComponent<Flowchart>();
+        title = obj.AddComponent<TitleController>();
+        foreach (Component component in new Component[] { logos, title })
+        {
+            foreach (FieldInfo field in component.GetType().GetFields())
+            {
+                if (field.FieldType == typeof(GameObject))
+                {
+                    GameObject go = new GameObject(field.Name);
+                    go.SetActive(!field.Name.StartsWith("UI_") && !field.Name.EndsWith("SelectObj"));
+                    field.SetValue(component, go);
+                }
+            }
+        }
+        title.PleasePlayStoryFirst.AddComponent<Text>();
+        obj.SetActive(true);
+    }
+
+    // The title's state and shown panels; with `all`, also the ending badges reached, the logo and the music.
+    static void PrintTitle(bool all)
+    {
+        Console.WriteLine("Title | state: " + title.titlestate);
+        string reached = "";
+        foreach (Component component in new Component[] { title, UnityEngine.Object.FindObjectOfType(typeof(LocalazationController)) as Component })
+        {
+            foreach (FieldInfo field in component.GetType().GetFields())
+            {
+                GameObject go = field.GetValue(component) as GameObject;
+                if (go == null || !go.activeSelf)
+                {
+                    continue;
+                }
+                if (field.Name.StartsWith("UI_") || field.Name.EndsWith("SelectObj"))
+                {
+                    Console.WriteLine("Title | panel shown: " + field.Name);
+                }
+                else if (all && field.Name.StartsWith("title_"))
+                {
+                    Console.WriteLine("Title | logo: " + field.Name);
+                }
+                else if (field.Name.EndsWith("_On"))
+                {
+                    reached += " " + field.Name;
+                }
+            }
+        }
+        if (all)
+        {
+            Console.WriteLine("Title | endings reached:" + (reached == "" ? " none" : reached));
+            Console.WriteLine("Title | music playing: " + FungusManager.Instance.MusicManager.GetComponent<AudioSource>().isPlaying);
         }
     }
 
