@@ -4,6 +4,8 @@ using UnityEngine;
 
 namespace Com.LuisPedroFonseca.ProCamera2D
 {
+    public enum PC2DAddOrRemoveCameraTarget { Add, Remove }
+
     public class CameraTarget
     {
         public Transform TargetTransform;
