@@ -38,6 +38,8 @@ public class DuiDuiPeng : MonoBehaviour
         IsCanMoveBlock = false;
         // A slide drops any selection made by an earlier click, so a later click starts a fresh
         // pair.
+        if (SelectedBlock != null)
+            SelectedBlock.GetComponent<DuiDuiPengBlock>().SetSelect(false);
         SelectedBlock = null;
         Vector2Int SliderDir =block.GetComponent<DuiDuiPengBlock>().slideDirection;
         Vector2Int SliderPos = GetBlockPos(block);
@@ -143,6 +145,8 @@ public class DuiDuiPeng : MonoBehaviour
             yield return new WaitForEndOfFrame();
         }
         ObjA.GetComponent<SpriteRenderer>().sortingOrder -= 1;
+        if (SelectedBlock != null)
+            SelectedBlock.GetComponent<DuiDuiPengBlock>().SetSelect(false);
         SelectedBlock = null;
         if (IsGaming)
             IsCanMoveBlock = true;
@@ -206,6 +210,8 @@ public class DuiDuiPeng : MonoBehaviour
     /// </summary>
     IEnumerator Change(Vector2Int a, Vector2Int b , bool[,] deleteBlock)
     {
+        if (SelectedBlock != null)
+            SelectedBlock.GetComponent<DuiDuiPengBlock>().SetSelect(false);
         SelectedBlock = null;
         GameObject ObjA = Blocks[a.x, a.y];
         GameObject ObjB = Blocks[b.x, b.y];

@@ -471,6 +471,7 @@ public class LevelController_3_BedRoom : MonoBehaviour
             MyColorFadeIn(CleanCloth, 1f);
             yield return new WaitForSeconds(1f);
             GameController._instance.Itemlist_Lost(MyItem.ItemIdType.CleanClothes);
+            IsWaitingTalk = true;
             mainflow.ExecuteBlock("Closet");
             while (IsWaitingTalk == true)
             {

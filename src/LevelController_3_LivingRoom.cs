@@ -546,7 +546,7 @@ public class LevelController_3_LivingRoom : MonoBehaviour
             "time", 3f,
             "easetype", iTween.EaseType.linear));
         yield return new WaitForSeconds(2f);
-        GiftBox_Cover2.SetActive(false);
+        GiftBox_Cover3.SetActive(false);
         yield return new WaitForSeconds(2f);
         IsWaitingTalk = true;
         mainflow.ExecuteBlock("End1");
