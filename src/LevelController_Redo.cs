@@ -174,7 +174,7 @@ public class LevelController_Redo : MonoBehaviour {
 
     void OnHiddenButton()
     {
-        if (IsWaitingClick && IsWaitingTalk)
+        if (IsWaitingClick || IsWaitingTalk)
         {
             return;
         }
@@ -216,7 +216,7 @@ public class LevelController_Redo : MonoBehaviour {
 
     void OnYesOrNoButtonPressed()
     {
-        if(IsWaitingClick && IsWaitingTalk)
+        if(IsWaitingClick || IsWaitingTalk)
         {
             return;
         }
