@@ -1,5 +1,6 @@
 using Fungus;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -12,6 +13,7 @@ public abstract class Chapter3NightTest : GameTest
     {
         new GameObject("EventManager").AddComponent<MyEventManager>();
         new GameObject("Main Camera").AddComponent<Camera>();
+        new GameObject("EventSystem").AddComponent<EventSystem>();
         new GameObject("OptionUI").transform.SetParent(new GameObject("OptionUIObj").transform, false);
         new GameObject("MenuDialog");
         new GameObject("SayDialog");
@@ -29,10 +31,17 @@ public abstract class Chapter3NightTest : GameTest
 
     protected static int Runs(Component level, string block) { return level.GetComponent<Flowchart>().FindBlock(block).ExecutionCount; }
 
-    // The player clicks the scene object of that name, whose click trigger raises the event under its name.
+    // The player clicks the scene's hotspot of that name (made on first use), which raises the event of its name.
     protected static void Tap(string name)
     {
-        MyEventManager.TriggerEvent(name);
+        GameObject go = GameObject.Find(name);
+        if (go == null) go = new GameObject(name);
+        if (go.GetComponent<Level3ClickableItem>() == null)
+        {
+            go.AddComponent<BoxCollider2D>();
+            go.AddComponent<Level3ClickableItem>();
+        }
+        Host.Click(go);
         Host.Frame();
     }
 
@@ -47,6 +56,146 @@ public abstract class Chapter3NightTest : GameTest
     protected static GameController Game { get { return GameController._instance; } }
 
     protected static void Give(MyItem.ItemIdType id) { Game.Itemlist_Add(new MyItem(id, true, false)); }
+}
+
+public class NightLivingRoomTests : Chapter3NightTest
+{
+    static LevelController_3_LivingRoomNight Room()
+    {
+        LevelController_3_LivingRoomNight room = Level<LevelController_3_LivingRoomNight>();
+        room.BlackBg.AddComponent<BoxCollider2D>();
+        room.dialcontrol.dials = new DialController[9];
+        for (int i = 0; i < 9; i++)
+        {
+            room.dialcontrol.dials[i] = Make<DialController>("Dial" + i);
+            room.dialcontrol.dials[i].gameObject.AddComponent<BoxCollider2D>();
+        }
+        CoverStickControll sticks = room.CoverStickControl;
+        sticks.StartPos = new GameObject("StickStart");
+        sticks.EndPos = new GameObject("StickEnd");
+        sticks.EndPos.transform.position = new Vector3(2, 0, 0);
+        sticks.sticks = new GameObject[3];
+        for (int i = 0; i < 3; i++)
+        {
+            sticks.sticks[i] = new GameObject("Stick" + i);
+            sticks.sticks[i].AddComponent<BoxCollider2D>();
+            sticks.sticks[i].AddComponent<CoverStick>();
+        }
+        Host.Frame();
+        room.OnForeSayDone();
+        Host.Frame();
+        return room;
+    }
+
+    [Fact]
+    public void RoomTalksWaitForEachOtherAndTheFridgeCakeGivesThePlateAndKey()
+    {
+        LevelController_3_LivingRoomNight room = Room();
+        Tap("Sofa");
+        Tap("Kitchen");
+        Assert.Equal(1, Runs(room, "Sofa"));
+        Assert.Equal(0, Runs(room, "Kitchen"));
+        room.TalkDone();
+        Tap("Refrige");
+        Host.Run(0.4f);
+        Assert.Equal(1, Runs(room, "Refrige"));
+        Assert.True(room.Refrige_CloseUp.activeSelf);
+        room.TalkDone();
+        Tap("Cake");
+        Assert.Equal(1, Runs(room, "Cake1"));
+        room.TalkDone();
+        Host.Run(1.6f);
+        Assert.Equal(1, Runs(room, "Cake2"));
+        room.TalkDone();
+        Host.Run(1.6f);
+        Assert.True(Game.IsCakeEaten);
+        Assert.True(Game.Itemlist_IsHave(MyItem.ItemIdType.Plate));
+        Assert.True(Game.Itemlist_IsSelecting(MyItem.ItemIdType.Key));
+        Assert.False(room.Cake_Idle.activeSelf);
+        Tap("blackbg");
+        Host.Run(0.4f);
+        Assert.False(room.Refrige_CloseUp.activeSelf);
+        Tap("Kitchen");
+        Assert.Equal(1, Runs(room, "Kitchen"));
+    }
+
+    [Fact]
+    public void TheGiftBoxOpensByCodeSticksAndCoverAndTheNecklaceOnTheShelfLightsItToTheEnd()
+    {
+        LevelController_3_LivingRoomNight room = Room();
+        Tap("GiftBox");
+        Host.Run(0.6f);
+        Assert.Equal(1, Runs(room, "GiftBox"));
+        room.TalkDone();
+        Host.Frame();
+        string code = "584201314";
+        for (int i = 0; i < 9; i++)
+        {
+            for (int n = code[i] - '0'; n > 0; n--)
+            {
+                Host.Click(room.dialcontrol.dials[i].gameObject);
+                Host.Run(0.25f);
+            }
+        }
+        Assert.Equal(code, Game.PassWordNow);
+        Host.Run(6.5f);
+        Assert.Equal(LevelController_3_LivingRoomNight.BoxState.Open_1, room.boxstate);
+        Assert.True(room.GiftBox_Opened1.activeSelf);
+        Assert.False(room.GiftBox_Cover1.activeSelf);
+
+        Host.Drag(room.CoverStickControl.sticks[0], Camera.main.WorldToScreenPoint(new Vector3(1.9f, 0, 0)));
+        Host.Run(6.5f);
+        Assert.Equal(LevelController_3_LivingRoomNight.BoxState.Open_2, room.boxstate);
+        Tap("Cover3");
+        Host.Run(4.5f);
+        Assert.Equal(LevelController_3_LivingRoomNight.BoxState.Open_3, room.boxstate);
+        Assert.True(room.GiftBox_Content.activeSelf);
+
+        Give(MyItem.ItemIdType.Plate);
+        Tap("Shelf");
+        Assert.Equal(1, Runs(room, "Shelf_false"));
+        room.TalkDone();
+        Give(MyItem.ItemIdType.Necklace);
+        Tap("Shelf");
+        Assert.Equal(1, Runs(room, "Shelf_true"));
+        room.TalkDone();
+        Host.Run(6.5f);
+        Assert.Equal(LevelController_3_LivingRoomNight.BoxState.Lighted, room.boxstate);
+        Assert.True(room.GiftBox_Light.activeSelf);
+        Assert.False(Game.Itemlist_IsHave(MyItem.ItemIdType.Necklace));
+        Assert.Equal(1, Runs(room, "End1"));
+        room.TalkDone();
+        Host.Run(2.1f);
+        Assert.Equal(1, Runs(room, "End2"));
+    }
+
+    [Fact]
+    public void ABoxLeftHalfOpenComesBackSoAndTheDoorsLoadTheBedroomAndTheDinner()
+    {
+        Game.GiftBoxStateNight = 2;
+        LevelController_3_LivingRoomNight room = Room();
+        Assert.True(room.GiftBox_Opened2.activeSelf);
+        Assert.False(room.GiftBox_Closed.activeSelf);
+        Tap("GiftBox");
+        Host.Run(0.6f);
+        room.TalkDone();
+        Host.Frame();
+        Assert.True(room.GiftBox_Cover3.activeSelf);
+        Assert.False(room.GiftBox_Cover2.activeSelf);
+        Tap("Cover3");
+        Host.Run(4.5f);
+        Tap("blackbg");
+        Host.Run(0.4f);
+        Tap("ToBedRoom");
+        Assert.Equal(3, Game.GiftBoxStateNight);
+        room.ToBedRoom();
+        Assert.Equal("level3-Night-BedRoom", Scene());
+
+        room = Room();
+        Assert.True(room.GiftBox_Opened3.activeSelf);
+        room.NextLevel();
+        Assert.Equal("level3-Dinner", Scene());
+    }
 }
 
 public class NightBedRoomTests : Chapter3NightTest
@@ -408,5 +557,82 @@ public class NightCreditsTests : Chapter3NightTest
         Assert.True(ed.PoemContent_en.activeSelf);
         Assert.True(ed.StaffContent_en.activeSelf);
         Assert.False(ed.StaffContent_jp.activeSelf);
+    }
+}
+
+public class NightRedoTests : Chapter3NightTest
+{
+    static LevelController_Redo Redo()
+    {
+        LevelController_Redo redo = Level<LevelController_Redo>();
+        redo.Iphone7Small.name = "Iphone7s_small";
+        redo.Iphone7Small.AddComponent<Animator>();
+        redo.Iphone7Small.AddComponent<PhoneMoveInCircle>();
+        redo.Iphone7Small.AddComponent<BoxCollider2D>();
+        redo.Iphone7Small.AddComponent<ClickTriggerByName>();
+        redo.Ip7Pos.transform.position = new Vector3(0, -3, 0);
+        redo.CamDownPos.transform.position = new Vector3(0, -5, -10);
+        redo.allBlack2.SetActive(false);
+        Host.Frame();
+        redo.OnForeSayDone();
+        Host.Frame();
+        return redo;
+    }
+
+    static void AnswerThePhone(LevelController_Redo redo)
+    {
+        Host.Click(redo.Iphone7Small);
+        Host.Run(2.2f);
+    }
+
+    // The phone's buttons raise their own names through MyEventTrigger.
+    static void Press(string button)
+    {
+        new GameObject(button).AddComponent<MyEventTrigger>().TriggerWithObjName();
+        Host.Frame();
+    }
+
+    [Fact]
+    public void ThePhoneVibratesUntilClickedThenTheHiddenButtonLocksItAndEndsTheChapter()
+    {
+        LevelController_Redo redo = Redo();
+        AudioSource se = MySEController._instance.GetComponent<AudioSource>();
+        Assert.True(se.isPlaying && se.loop);
+        Assert.Equal(new Vector3(0, -5, -10), Camera.main.transform.position);
+        Vector3 rest = redo.Iphone7Small.transform.position;
+        Host.Run(0.5f);
+        Assert.NotEqual(rest, redo.Iphone7Small.transform.position);
+        Press("YesButton");
+        Assert.Equal(0, Runs(redo, "Advice"));
+        AnswerThePhone(redo);
+        Assert.False(se.isPlaying);
+        Assert.Equal(redo.Ip7Pos.transform.position, redo.Iphone7Big.transform.position);
+        Press("YesButton");
+        Assert.Equal(1, Runs(redo, "Advice"));
+        redo.TalkDone();
+        Press("HiddenButton");
+        Assert.True(redo.allBlack2.activeSelf);
+        Host.Run(9.9f);
+        Assert.False(Game.Chapter3_Ending[0]);
+        Host.Run(0.2f);
+        Assert.True(Game.Chapter3_Ending[0]);
+        Assert.True(Game.Chapter3_AlbumState[8] && Game.Chapter3_AlbumState[9]);
+        Assert.Equal("10", FileBasedPrefs.GetString("Chapter3_EndingData", ""));
+        Assert.Equal("Title", Scene());
+    }
+
+    [Fact]
+    public void TheHiddenButtonWaitsWhileTheAdviceTalkRuns()
+    {
+        LevelController_Redo redo = Redo();
+        AnswerThePhone(redo);
+        Press("NoButton");
+        Press("HiddenButton");
+        Press("YesButton");
+        Assert.False(redo.allBlack2.activeSelf);
+        Assert.Equal(1, Runs(redo, "Advice"));
+        redo.TalkDone();
+        Press("HiddenButton");
+        Assert.True(redo.allBlack2.activeSelf);
     }
 }
