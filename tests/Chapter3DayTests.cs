@@ -447,6 +447,16 @@ public class DayLivingRoomTests : Chapter3DayTest
         Assert.Equal(1, Ran("GiftBox"));
         room.TalkDone();
         Host.Frame();
+        Blackbg();
+        Host.Run(0.35f);
+        Assert.False(room.GiftBox_CloseUp.activeSelf);
+        Host.Click(room.dialcontrol.dials[7].gameObject);
+        Host.Run(0.3f);
+        Assert.Equal(9, room.dialcontrol.dials[7].value);
+        Click("GiftBox");
+        Host.Run(0.35f);
+        Assert.True(room.GiftBox_CloseUp.activeSelf);
+        Assert.Equal(1, Ran("GiftBox"));
         Host.Click(room.dialcontrol.dials[7].gameObject);
         Host.Run(0.3f);
         Assert.Equal("584201303", GameController._instance.PassWordNow);
