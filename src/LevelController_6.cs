@@ -204,11 +204,11 @@ public class LevelController_6 : MonoBehaviour
         {
             if (!target.GetComponent<CommonPointController>().IsAlreadyTriggered)
             {
-                // Clicking the current selection deselects it, but PointAlreadyBeSelected stays
-                // set.
+                // Clicking the current selection deselects it.
                 if (target == PointAlreadyBeSelected)
                 {
                     target.GetComponent<CommonPointController>().IsSelected = false;
+                    PointAlreadyBeSelected = null;
                 }
                 else if (IsCanMatchUp(IsBoyGroup, IsBoyPointAlreadyBeSelected, id, Int_PointAlreadyBeSelected_Id) && IsReadyBeClick)
                 {
