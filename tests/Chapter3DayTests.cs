@@ -106,13 +106,8 @@ public class Level31Tests : Chapter3DayTest
     static int LiveBlocks(DuiDuiPeng game)
     {
         int n = 0;
-        foreach (Transform t in Children(game.BlockContainer.transform)) if (t != null) n++;
+        for (int i = 0; i < game.BlockContainer.transform.childCount; i++) if (game.BlockContainer.transform.GetChild(i) != null) n++;
         return n;
-    }
-
-    static System.Collections.Generic.IEnumerable<Transform> Children(Transform t)
-    {
-        for (int i = 0; i < t.childCount; i++) yield return t.GetChild(i);
     }
 
     [Fact]
