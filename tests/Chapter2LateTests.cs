@@ -120,6 +120,14 @@ public class Level27Tests : Chapter2LateTest
         Assert.Equal(1, Ran("Black2"));
         Assert.True(level.CarInside.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Move"));
         Assert.Null(GameObject.Find("wheel"));
+        // The cursor carries the effector that pushes the bubbles.
+        PointEffector27 effector = Make<PointEffector27>();
+        effector.gameObject.AddComponent<PointEffector2D>();
+        Host.MousePosition = new Vector3(1440, 270, 0);
+        Host.Frame();
+        Assert.Equal(4.444f, effector.transform.position.x, 3);
+        Assert.Equal(-2.5f, effector.transform.position.y, 3);
+        Assert.Equal(3f, effector.GetComponent<PointEffector2D>().forceMagnitude);
 
         level.TalkDone();
         Host.Run(3f);
@@ -198,8 +206,18 @@ public class Level28Tests : Chapter2LateTest
     public void WheelRideWithTheGirlsHandTakenInTimeSucceeds()
     {
         RideToTheMenu();
+        MyWheelAnimation cars = Make<MyWheelAnimation>();
+        cars.CarNum = 4;
+        cars.Radius = 2f;
+        cars.RotateSpeed = 10f;
+        cars.transform.localScale = new Vector3(1.5f, 1.5f, 1);
         Vector3 building = level.Bg_Building1.transform.position;
         Host.Run(30f);
+        Assert.Equal(4, cars.transform.childCount);
+        Vector3 car = cars.transform.GetChild(1).position - cars.OrignalPoint.transform.position;
+        Assert.Equal(3f, car.magnitude, 3);
+        Assert.Equal((90f + 10f * Time.time) % 360f, System.MathF.Atan2(car.y, car.x) * Mathf.Rad2Deg + (car.y < 0 ? 360f : 0f), 1);
+        Assert.Equal(300f, cars.RotateParts.transform.rotation.eulerAngles.z, 0);
         Assert.Equal(3, level.lights_container1.GetComponentsInChildren<SpriteRenderer>().Length);
         Assert.Equal(2, level.lights_container2.GetComponentsInChildren<SpriteRenderer>().Length);
         Assert.InRange(level.FarrisWheelRotateSpot.transform.rotation.eulerAngles.z, 322f, 326f);
@@ -339,5 +357,269 @@ public class Level29Tests : Chapter2LateTest
         LevelController_29 level = Build();
         NextLevelLoads(level.NextLevel, "Level2_Ending2");
         Assert.Equal(9, GameController._instance.Chapter2EndLevel);
+    }
+}
+
+public class Level210Tests : Chapter2LateTest
+{
+    LevelController_210 level;
+    MenuButtonController buttons;
+
+    void Build()
+    {
+        buttons = Make<MenuButtonController>();
+        buttons.parentCanvas.gameObject.AddComponent<RectTransform>().position = new Vector3(Screen.width / 2, Screen.height / 2, 0);
+        buttons.ButtonGroup.AddComponent<GridLayoutGroup>();
+        buttons.ButtonGroup.transform.SetParent(buttons.parentCanvas.transform, false);
+        buttons.Button1.AddComponent<RectTransform>();
+        buttons.Button1.AddComponent<Button>();
+        buttons.Button1.transform.SetParent(buttons.ButtonGroup.transform, false);
+        new GameObject("MyMouseController").AddComponent<MyMouseController>();
+        level = Level<LevelController_210>();
+        level.posteffect = new PostProcessingProfile();
+        Child(level.ObjContainer, "photo").AddComponent<ItemClickTrigger_210>();
+        level.Calendar1.transform.SetParent(level.ObjContainer.transform, false);
+        level.Calendar2.transform.SetParent(level.ObjContainer.transform, false);
+        level.Calendar1.BlockName = level.Calendar2.BlockName = "calendar";
+        Child(level.ObjContainer, "cup").AddComponent<ItemClickTrigger_210>();
+        level.line.AddComponent<MiddleLine_210>();
+        level.line.AddComponent<BoxCollider2D>();
+        foreach (GameObject go in new[] { level.GirlNormal, level.GirlCry, level.GirlSmileCry, level.BoyNormal, level.BoySmileCry })
+            go.AddComponent<SpriteRenderer>();
+        for (int i = 0; i < 3; i++)
+        {
+            GameObject fake = Child(level.FakeOptionContainer, "fake" + i);
+            fake.AddComponent<FakeMenu>();
+            fake.AddComponent<Animator>();
+            fake.SetActive(false);
+        }
+        Host.Frame();
+        Assert.Equal(10, GameController._instance.Chapter2_MaxLevel);
+        Assert.True(GameController._instance.Chapter2_AlbumState[5] && GameController._instance.Chapter2_AlbumState[6] && GameController._instance.Chapter2_AlbumState[7]);
+        level.OnForeSayDone();
+        Host.Frame();
+        Assert.Equal(1, Ran("MenuBlock_start"));
+    }
+
+    void Click(string item)
+    {
+        Host.Click(GameObject.Find(item));
+        level.TalkDone();
+        Host.Frame();
+    }
+
+    [Fact]
+    public void ClickingEveryRoomItemWhileDraggingTheLineSucceeds()
+    {
+        Build();
+        Vector3 center = new Vector3(Screen.width / 2, Screen.height / 2, 0);
+        Host.SetMouseButton(0, true);
+        Host.MousePosition = center;
+        Host.Click(level.line);
+        Host.Drag(level.line, center + new Vector3(216, 300, 0));
+        Assert.Equal(2f, level.line.transform.position.x, 4);
+        Assert.Equal(0f, level.line.transform.position.y);
+        Host.Drag(level.line, center + new Vector3(1900, 0, 0));
+        Assert.Equal(new Vector3(8.7f, 0, 0), level.line.transform.position);
+        Host.SetMouseButton(0, false);
+
+        Click("photo");
+        Click("Calendar2");
+        Assert.Equal(1, Ran("calendar"));
+        // Either calendar counts once for both.
+        Host.Click(level.Calendar1.gameObject);
+        Assert.Equal(1, Ran("calendar"));
+        Assert.Equal(0, Ran("SucessBlock"));
+        Assert.True(menu.gameObject.activeSelf);
+        Click("cup");
+        Assert.Equal(1, Ran("cup"));
+        Assert.False(menu.gameObject.activeSelf);
+        Host.Run(3.1f);
+        Assert.Equal(Vector3.zero, level.line.transform.position);
+        Host.Run(2f);
+        Assert.Equal(1, Ran("SucessBlock"));
+        Assert.Equal(1f, Alpha(level.GirlCry));
+        Assert.Equal(0f, Alpha(level.GirlNormal));
+        flow.SetBooleanVariable("IsSuccess", true);
+        NextLevelLoads(level.NextLevel, "Level2_Ending3");
+        Assert.Equal(10, GameController._instance.Chapter2EndLevel);
+    }
+
+    // The player reaches the fleeing button with the cursor; it runs off to its next spot.
+    void Chase(Vector3 spot)
+    {
+        Host.MousePosition = buttons.Button1.transform.position;
+        Host.Run(2.1f);
+        Assert.Equal(spot, buttons.Button1.transform.localPosition);
+    }
+
+    [Fact]
+    public void BreakingUpMakesTheMenuFleeThenDistortsAndPushesTheCursorToTheFail()
+    {
+        Build();
+        Click("photo");
+        level.StartBreakUpLine();
+        Host.Frame();
+        Assert.Equal(1, Ran("MenuBlock1"));
+        Host.Click(GameObject.Find("cup"));
+        Assert.Equal(0, Ran("cup"));
+        Host.MousePosition = new Vector3(200, 200, 0);
+        Host.Run(1f);
+        Assert.Equal(Vector3.zero, buttons.Button1.transform.localPosition);
+        Assert.False(buttons.Button1.GetComponent<Button>().enabled);
+        Chase(new Vector3(-205, -83));
+        Chase(new Vector3(517, 68));
+        Chase(new Vector3(-483, 834));
+        Assert.False(level.FakeOptionContainer.transform.GetChild(0).gameObject.activeSelf);
+        Chase(new Vector3(490, 245));
+        Chase(new Vector3(0, 550));
+        Assert.True(level.FakeOptionContainer.transform.GetChild(2).gameObject.activeSelf);
+        Host.Frame();
+        Assert.True(buttons.Button1.GetComponent<Button>().enabled);
+
+        level.MenuCalBack();
+        Host.Frame();
+        Assert.Equal(1, Ran("MenuBlock2"));
+        Host.Frame();
+        // The layout takes the button back to its slot.
+        Assert.Equal(new Vector3(0, -50, 0), buttons.Button1.transform.localPosition);
+        for (int i = 3; i <= 6; i++)
+        {
+            Host.Run(2f);
+            level.MenuCalBack();
+            Host.Frame();
+        }
+        Assert.Equal(1, Ran("MenuBlock6"));
+        Assert.Equal(new Vector3(0.8f, 0.8f, 0.8f), buttons.Button1.transform.localScale);
+        Vector3 forceAt = Camera.main.WorldToScreenPoint(level.ForcePos.transform.position);
+        Host.MousePosition = forceAt + new Vector3(30, 40, 0);
+        Host.Run(0.5f);
+        Assert.InRange(Vector3.Distance(Host.MousePosition, forceAt), 150f, 180f);
+        level.StopMouseForce();
+        for (int i = 7; i <= 12; i++)
+        {
+            level.MenuCalBack();
+            Host.Frame();
+        }
+        Assert.Equal(1, Ran("MenuBlock11"));
+        Host.Run(1f);
+        Assert.Equal(1, Ran("FailBlock"));
+        Assert.Equal(1f, Alpha(level.BoySmileCry));
+        Host.Run(10f);
+        Assert.Equal(1f, level.posteffect.chromaticAberration.settings.intensity);
+        Assert.Equal(0.86f, level.posteffect.grain.settings.intensity);
+        Assert.Equal(0.6f, level.posteffect.vignette.settings.intensity);
+        level.SetAllFakeOptionFade();
+        Host.Run(0.5f);
+        Assert.True(level.FakeOptionContainer.transform.GetChild(2).GetComponent<Animator>().GetBool("IsFade"));
+        level.CleanMentalDirt();
+        Host.Frame();
+        Assert.Equal(0f, level.posteffect.vignette.settings.intensity);
+        NextLevelLoads(level.NextLevel, "Level2_Ending2");
+        Assert.Equal(10, GameController._instance.Chapter2EndLevel);
+    }
+}
+
+public class Chapter2EndingTests : Chapter2LateTest
+{
+    T Ending<T>(params GameObject[] sprites) where T : MonoBehaviour
+    {
+        T ending = Level<T>();
+        foreach (System.Reflection.FieldInfo f in typeof(T).GetFields())
+            if (f.FieldType == typeof(GameObject)) ((GameObject)f.GetValue(ending)).AddComponent<SpriteRenderer>();
+        Host.Frame();
+        return ending;
+    }
+
+    // The ending is recorded and saved, and the game returns to the title.
+    void EndsAtTitleWith(System.Action nextLevel, int ending)
+    {
+        NextLevelLoads(nextLevel, "Title");
+        Host.Reset(true);
+        Assert.True(GameController._instance.Chapter2_Ending[ending]);
+    }
+
+    [Fact]
+    public void EndingOnePlaysThePianoAfterLevel22SucceededThenSaves()
+    {
+        GameController._instance.Chapter2EndLevel = 8;
+        EndingController_21 ending = Ending<EndingController_21>();
+        Assert.True(flow.GetBooleanVariable("IsPiano"));
+        Assert.False(ending.radio_Room.activeSelf);
+        Assert.True(ending.piano_Room.activeSelf);
+        Assert.Equal(0f, Alpha(ending.piano_Room));
+        ending.OnForeSayDone();
+        Host.Frame();
+        Assert.Equal(1, Ran("BreakAfter"));
+        ending.TalkDone();
+        Host.Run(16f);
+        Assert.Equal(1f, Alpha(ending.piano_Room));
+        Assert.Equal(1, Ran("BreakAfter2"));
+        ending.TalkDone();
+        Host.Run(1.1f);
+        Assert.Equal(1, Ran("EndBlock"));
+        EndsAtTitleWith(ending.NextLevel, 0);
+        for (int i = 8; i <= 10; i++) Assert.True(GameController._instance.Chapter2_AlbumState[i]);
+    }
+
+    [Theory]
+    [InlineData(1, true, "BreakFrist")]
+    [InlineData(8, false, "BreakAfter")]
+    public void EndingOnePlaysTheRadioWhenTheChapterEndedAtOneOrLevel22Failed(int endLevel, bool level22, string block)
+    {
+        GameController._instance.Chapter2EndLevel = endLevel;
+        GameController._instance.IsLevel22Success = level22;
+        EndingController_21 ending = Ending<EndingController_21>();
+        Assert.False(flow.GetBooleanVariable("IsPiano"));
+        Assert.False(ending.piano_Room.activeSelf);
+        ending.OnForeSayDone();
+        Host.Frame();
+        Assert.Equal(1, Ran(block));
+        ending.TalkDone();
+        Host.Run(16f);
+        Assert.Equal(1f, Alpha(ending.radio_Room));
+        Assert.Equal(1, Ran(block + "2"));
+    }
+
+    [Fact]
+    public void EndingTwoShowsTheGirlThenTheBoyThenSaves()
+    {
+        EndingController_22 ending = Ending<EndingController_22>();
+        Assert.True(GameController._instance.Chapter2_AlbumState[11] && GameController._instance.Chapter2_AlbumState[12]);
+        Assert.Equal(0f, Alpha(ending.Girl));
+        ending.OnForeSayDone();
+        Host.Run(1.6f);
+        Assert.Equal(0f, Alpha(ending.AllBlack));
+        Assert.Equal(1, Ran("talk1"));
+        ending.TalkDone();
+        Host.Run(2.1f);
+        Assert.Equal(1f, Alpha(ending.Girl));
+        Assert.Equal(0f, Alpha(ending.Boy));
+        Assert.Equal(1, Ran("talk2"));
+        ending.TalkDone();
+        Host.Run(2.1f);
+        Assert.Equal(1f, Alpha(ending.Boy));
+        ending.TalkDone();
+        Host.Run(1.1f);
+        Assert.Equal(1, Ran("EndBlock"));
+        EndsAtTitleWith(ending.NextLevel, 1);
+    }
+
+    [Fact]
+    public void EndingThreeFadesItsPicturesAwayThenTalksAndSaves()
+    {
+        EndingController_23 ending = Ending<EndingController_23>();
+        Assert.True(GameController._instance.Chapter2_AlbumState[13]);
+        ending.OnForeSayDone();
+        Host.Run(10.5f);
+        Assert.Equal(0f, Alpha(ending.Obj2));
+        Assert.Equal(1f, Alpha(ending.Obj3));
+        Host.Run(4.6f);
+        Assert.Equal(0f, Alpha(ending.Obj3));
+        Assert.Equal(1f, Alpha(ending.AllBlack));
+        Assert.Equal(0, Ran("Talk"));
+        Host.Run(2f);
+        Assert.Equal(1, Ran("Talk"));
+        EndsAtTitleWith(ending.NextLevel, 2);
     }
 }
