@@ -49,7 +49,7 @@ static class Program
         // The player opens the chapter select and picks chapter 1; the StoryStart block ends by calling LoadScene.
         title.GameStartButton();
         PrintTitle(false);
-        MyEventManager.TriggerEvent("Story1");
+        new GameObject("Story1").AddComponent<MyEventTrigger>().TriggerWithObjName();
         Console.WriteLine("Title | StoryStart ran: " + title.GetComponent<Flowchart>().FindBlock("StoryStart").ExecutionCount);
         title.LoadScene();
         Host.Frame();

@@ -71,6 +71,12 @@ public class TitleTests : GameTest
         return option;
     }
 
+    // A chapter button raising its own name through MyEventTrigger, as the scene's buttons do.
+    static void Press(string story)
+    {
+        new GameObject(story).AddComponent<MyEventTrigger>().TriggerWithObjName();
+    }
+
     static Sprite Blank(Color color)
     {
         Texture2D texture = new Texture2D(4, 2);
@@ -186,10 +192,10 @@ public class TitleTests : GameTest
         TitleController title = Title();
         Host.Frame();
         Block storyStart = title.GetComponent<Flowchart>().FindBlock("StoryStart");
-        MyEventManager.TriggerEvent("Story1");
+        Press("Story1");
         Assert.Equal(0, storyStart.ExecutionCount);
         title.GameStartButton();
-        MyEventManager.TriggerEvent("Story1");
+        Press("Story1");
         Assert.Equal(1, storyStart.ExecutionCount);
         title.LoadScene();
         Host.Frame();
@@ -205,12 +211,12 @@ public class TitleTests : GameTest
         TitleController title = Title();
         Host.Frame();
         title.GameStartButton();
-        MyEventManager.TriggerEvent("Story2");
+        Press("Story2");
         Assert.Equal("fr: Title.PlayStory1First", title.UI_LevelSelect.GetComponentInChildren<Text>().text);
 
         game.Chapter1_Ending[2] = true;
         game.Chapter2_MaxLevel = 2;
-        MyEventManager.TriggerEvent("Story2");
+        Press("Story2");
         Assert.True(title.Chapter2_SceneSelectObj.activeSelf);
         Button[] buttons = title.Chapter2_SceneButtonContainer.GetComponentsInChildren<Button>(true);
         Assert.Equal(new[] { true, true, false }, buttons.Select(b => b.gameObject.activeSelf));
@@ -228,7 +234,7 @@ public class TitleTests : GameTest
         Host.Frame();
         title.GameStartButton();
         Host.SetKey(KeyCode.C, true);
-        MyEventManager.TriggerEvent("Story2");
+        Press("Story2");
         title.LoadScene();
         Host.Frame();
         Assert.Equal("Level2-1", SceneManager.GetActiveScene().name);
@@ -243,12 +249,12 @@ public class TitleTests : GameTest
         TitleController title = Title();
         Host.Frame();
         title.GameStartButton();
-        MyEventManager.TriggerEvent("Story3");
+        Press("Story3");
         Assert.False(game.IsCakeEaten);
         Assert.Equal("ja: Title.PlayStory2First", title.UI_LevelSelect.GetComponentInChildren<Text>().text);
 
         game.Chapter2_Ending[2] = true;
-        MyEventManager.TriggerEvent("Story3");
+        Press("Story3");
         title.LoadScene();
         Host.Frame();
         Assert.Equal("Level3-1", SceneManager.GetActiveScene().name);
@@ -301,15 +307,25 @@ public class TitleTests : GameTest
     }
 
     [Fact]
-    public void InALevelTheOptionLabelsAreTranslated()
+    public void InALevelThePausedOptionsAreTranslatedAndGoBackToTheTitle()
     {
         Sounds();
         LanguageManager.Instance.ChangeLanguage("ko");
         OptionController option = Option(false);
+        option.gameObject.SetActive(false);
+        LevelController_10 level = Make<LevelController_10>();
+        level.OptionUI = option.gameObject;
+        level.saydialog.SetActive(false);
+        Host.Frame();
+        level.OnGamePause();
         Host.Frame();
         Assert.Equal("ko: Title.Music", option.Text_music.text);
         Assert.Equal("ko: Title.SE", option.Text_SE.text);
         Assert.Equal("ko: Title.ToTitle", option.Text_BackToTitle.text);
+        level.BackToTitle();
+        Host.Frame();
+        Assert.Equal("Title", SceneManager.GetActiveScene().name);
+        Assert.False(GameController._instance.IsGamePaused);
     }
 
     [Fact]
