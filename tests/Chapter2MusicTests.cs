@@ -164,3 +164,99 @@ public class Level22Tests : Chapter2MusicTest
         Assert.Equal("level2-3", SceneManager.GetActiveScene().name);
     }
 }
+
+public class Level23Tests : Chapter2MusicTest
+{
+    LevelController_23 level;
+
+    void Stage(bool day22Success)
+    {
+        GameController._instance.IsLevel22Success = day22Success;
+        level = Level<LevelController_23>();
+        foreach (GameObject g in new[] { level.GirlOutLine, level.Girl, level.Boy_Work, level.Boy_Watch, level.Boy_Enjoy }) g.AddComponent<SpriteRenderer>();
+        GameObject note = new GameObject("note");
+        note.AddComponent<SpriteRenderer>().maskInteraction = SpriteMaskInteraction.VisibleInsideMask;
+        note.AddComponent<BoxCollider2D>();
+        note.AddComponent<MelodyController_23>();
+        Host.AddResource("note", note);
+        level.Melodies_Original = new[] { note };
+        level.MelodiesEndPoss = new[] { At("end0", 1.5f, 0), At("end1", 0, 1.5f), At("end2", -1.5f, 0) };
+        At("p0", 3, 0, level.PathContainer.transform);
+        At("p1", 3, 3, level.PathContainer.transform);
+        At("p2", 0, 3, level.PathContainer.transform);
+        Host.Frame();
+        level.LoadDataFromGameControl();
+        level.OnForeSayDone();
+    }
+
+    // Each wave's notes land 1 s after they leave; each landed note is clicked once (and renamed, to find the next).
+    static void CatchWaves(params int[] waves)
+    {
+        foreach (int wave in waves)
+        {
+            Host.Run(1.5f);
+            for (int i = 0; i < wave; i++)
+            {
+                GameObject note = GameObject.Find("note(Clone)");
+                Host.Click(note);
+                Assert.True(note.GetComponent<MelodyController_23>().IsClicked);
+                note.name = "caught";
+            }
+            Host.Run(0.7f);
+        }
+    }
+
+    [Fact]
+    public void CaughtNotesCircleThePathAndLightTheGirlThenTheSuccessTalkRuns()
+    {
+        Stage(true);
+        Assert.Equal(3, GameController._instance.Chapter2_MaxLevel);
+        Assert.True(GameController._instance.Chapter2_AlbumState[2]);
+        GameObject first = GameObject.Find("note(Clone)");
+        Host.Run(0.5f);
+        Host.Click(first);
+        Assert.False(first.GetComponent<MelodyController_23>().IsClicked);
+        CatchWaves(1);
+        Assert.Equal(SpriteMaskInteraction.None, first.GetComponent<SpriteRenderer>().maskInteraction);
+        Assert.InRange(level.GirlOutLine.GetComponent<SpriteRenderer>().color.a, 0.02f, 0.3f / 9 + 1e-5f);
+        Host.Run(0.4f);
+        Assert.Equal(1, Alpha(level.Boy_Enjoy));
+        Assert.Equal(0, Alpha(level.Boy_Watch));
+        Assert.True(Vector3.Distance(first.transform.position, new Vector3(3, 0, 0)) < 0.2f);
+        Host.Run(2);
+        Assert.Equal(3, first.transform.position.x, 3);
+        Assert.InRange(first.transform.position.y, 2f, 3f);
+        Assert.Equal(0, Ran("SucessBlock2"));
+
+        CatchWaves(2, 3, 3);
+        Assert.Null(GameObject.Find("note(Clone)"));
+        Assert.InRange(level.GirlOutLine.GetComponent<SpriteRenderer>().color.a, 0.1f, 0.3f);
+        RunUntil(() => Ran("SucessBlock2") == 1, 7);
+        Host.Run(0.1f);
+        Assert.Equal(1, Alpha(level.Girl));
+        Assert.Equal(0, Alpha(level.GirlOutLine));
+        Assert.Equal(0, Alpha(first));
+        level.NextLevel();
+        Host.Frame();
+        Assert.Equal("level2-4", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void AfterAFailedDayTheNotesVanishAndTheFirstEndingLoads()
+    {
+        AudioSource music = FungusManager.Instance.MusicManager.GetComponent<AudioSource>();
+        FungusManager.Instance.MusicManager.PlayMusic(new AudioClip { length = 9 }, true, 0, 0);
+        Stage(false);
+        CatchWaves(1, 2, 3, 3);
+        RunUntil(() => Ran("FailBlock2") == 1, 8);
+        Assert.Equal(0, Ran("SucessBlock2"));
+        Assert.False(music.isPlaying);
+        Assert.Null(GameObject.Find("caught"));
+        Assert.False(level.Girl.activeSelf);
+        Assert.False(level.GirlOutLine.activeSelf);
+        level.NextLevel();
+        Host.Frame();
+        Assert.Equal(3, GameController._instance.Chapter2EndLevel);
+        Assert.Equal("Level2_Ending1", SceneManager.GetActiveScene().name);
+    }
+}
