@@ -260,3 +260,134 @@ public class Level23Tests : Chapter2MusicTest
         Assert.Equal("Level2_Ending1", SceneManager.GetActiveScene().name);
     }
 }
+
+public class Level24Tests : Chapter2MusicTest
+{
+    LevelController_24 level;
+    JiePaiQiController box;
+
+    void Room()
+    {
+        level = Level<LevelController_24>();
+        level.JiePaiQi.AddComponent<Animator>();
+        box = level.JiePaiQi.AddComponent<JiePaiQiController>();
+        box.Rotatepivot = At("pivot", 0, 0);
+        box.Needle = At("needle", 0, 1);
+        level.rotateByMouse.RotateTarget = level.JiePaiQi;
+        level.rotateByMouse.gameObject.AddComponent<BoxCollider2D>();
+        level.CameraUpPos.position = new Vector3(0, 3, -10);
+        string[] names = { "盖子", "发条", "Dirver", "阻止阀", "Piano" };
+        GameObject[] parts = { level.gaizi, level.fatiao, level.dirver, level.zuzhiqi, level.piano };
+        for (int i = 0; i < parts.Length; i++)
+        {
+            parts[i].name = names[i];
+            parts[i].AddComponent<MeshRenderer>();
+            parts[i].AddComponent<BoxCollider2D>();
+            parts[i].AddComponent<ItemClickTrigger>();
+        }
+        foreach (GameObject g in new[] { level.girl_normal, level.girl_talk, level.girl_cry, level.girl_smile, level.dirver_close }) g.AddComponent<SpriteRenderer>();
+        Host.Frame();
+    }
+
+    // A talk block ends by calling PlayerTrigged once it has been shown.
+    void Talk(string block, float within)
+    {
+        RunUntil(() => Ran(block) == 1, within);
+        Host.Frame();
+        level.PlayerTrigged();
+    }
+
+    bool Playing(string state) { return level.JiePaiQi.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(state); }
+
+    [Fact]
+    public void TurningTheBoxAndClickingItsPartsInOrderPlaysItAndOpensLevel25()
+    {
+        Room();
+        Assert.Equal(4, GameController._instance.Chapter2_MaxLevel);
+        Assert.Equal(0, Alpha(level.girl_talk));
+        level.OnForeSayDone();
+        // Dragging turns the box; letting go puts the cursor back where the drag began.
+        Host.MousePosition = new Vector3(500, 400, 0);
+        Host.SetMouseButton(0, true);
+        Host.Click(level.rotateByMouse.gameObject);
+        Host.SetAxis("Mouse X", 2);
+        Host.MousePosition = new Vector3(900, 100, 0);
+        Host.Frame();
+        Assert.Equal(350, level.JiePaiQi.transform.rotation.eulerAngles.y, 2);
+        Assert.False(Cursor.visible);
+        Host.SetMouseButton(0, false);
+        Host.SetAxis("Mouse X", 0);
+        Host.Run(0.1f);
+        Assert.Equal(new Vector3(500, 400, 0), Host.MousePosition);
+        Assert.True(Cursor.visible);
+
+        // Out of order, the spring does nothing; the lid, hovered then clicked, opens the case.
+        Host.Click(level.fatiao);
+        Host.Run(2.5f);
+        Assert.Equal(350, level.JiePaiQi.transform.rotation.eulerAngles.y, 2);
+        Host.Hover(level.gaizi);
+        Assert.Equal(new Color(1f, 0.6f, 0), level.gaizi.GetComponent<MeshRenderer>().material.GetColor("_OutlineColor"));
+        Host.Click(level.gaizi);
+        Host.Run(2.2f);
+        Assert.True(Playing("MusicBox_OpenCover"));
+        Assert.Equal(Color.black, level.gaizi.GetComponent<MeshRenderer>().material.GetColor("_OutlineColor"));
+        Talk("Talk1", 4);
+        Talk("Talk2", 6);
+        Assert.Equal(new Vector3(0, 3, -10), Camera.main.transform.position);
+        Host.Run(5.2f);
+        Host.Click(level.fatiao);
+        Host.Run(2.2f);
+        Assert.True(Playing("MusicBox_SpringRotate"));
+        Talk("Talk3", 4);
+        Assert.Equal(1, Alpha(level.girl_talk));
+        Talk("Talk5", 5);
+        Host.Frame();
+        Host.Click(level.dirver);
+        Host.Frame();
+        Assert.Equal(1, Ran("ClearMenu"));
+        Host.Run(5.7f);
+        Assert.Equal(1, Alpha(level.dirver_close));
+        Host.Click(level.zuzhiqi);
+        Host.Run(2.2f);
+        Assert.True(Playing("MusicBox_TakeOffLock"));
+
+        // Turned back, the box's needle swings, ticking as it passes the centre, until the level stops it.
+        AudioSource se = MySEController._instance.GetComponent<AudioSource>();
+        MySEController._instance.SEclips[(int)MySEController.AudioKey.Level24_JiePaiQi] = new AudioClip { length = 0.1f };
+        Assert.False(se.isPlaying);
+        RunUntil(() => !level.JiePaiQi.GetComponent<Animator>().enabled, 7);
+        Assert.True(se.isPlaying);
+        Host.Run(0.3f);
+        Assert.False(se.isPlaying);
+        Assert.NotEqual(new Vector3(0, 1, 0), box.Needle.transform.position);
+        Assert.InRange(box.Needle.transform.position.x, -0.75f, 0.75f);
+        RunUntil(() => se.isPlaying, 2);
+        Talk("Talk6", 5);
+        RunUntil(() => Ran("MenuBlock") == 1, 5);
+        Vector3 needle = box.Needle.transform.position;
+        Host.Run(0.5f);
+        Assert.Equal(needle, box.Needle.transform.position);
+
+        Host.Frame();
+        Host.Click(level.piano);
+        Talk("SucessBlock1", 1);
+        RunUntil(() => Ran("SucessBlock2") == 1, 5);
+        Assert.Equal(1, Alpha(level.girl_smile));
+        flow.SetBooleanVariable("IsSuccess", true);
+        level.SaveDataFromGameControl();
+        level.NextLevel();
+        Host.Frame();
+        Assert.Equal("level2-5", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void UnsavedOrFailedBoxLoadsTheFirstEnding()
+    {
+        Room();
+        flow.SetBooleanVariable("IsSuccess", true);
+        level.NextLevel();
+        Host.Frame();
+        Assert.Equal(4, GameController._instance.Chapter2EndLevel);
+        Assert.Equal("Level2_Ending1", SceneManager.GetActiveScene().name);
+    }
+}

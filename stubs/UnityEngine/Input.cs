@@ -11,7 +11,7 @@ namespace UnityEngine
         internal static readonly HashSet<int> buttons = new HashSet<int>(), lastButtons = new HashSet<int>();
         internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
-        public static bool GetKey(KeyCode key) { return keys.Contains(key); }
+        public static bool GetKey(KeyCode key) { return keys.Contains(key) || (key == KeyCode.Mouse0 && buttons.Contains(0)); }
         public static bool GetKeyDown(KeyCode key) { return keys.Contains(key) && !lastKeys.Contains(key); }
         public static bool GetMouseButton(int button) { return buttons.Contains(button); }
         public static bool GetMouseButtonDown(int button) { return buttons.Contains(button) && !lastButtons.Contains(button); }
