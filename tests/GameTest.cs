@@ -11,8 +11,8 @@ public abstract class GameTest
     }
 
     // Adds T to a new object and, as the scene's inspector would, gives each empty public GameObject or Component
-    // field a fresh object named after the field; Awake runs once the fields are set, as for a scene object.
-    protected static T Make<T>(string name = null) where T : Component
+    // field a fresh object named after the field; Awake runs once the fields are set (and `scene` has run), as for a scene object.
+    protected static T Make<T>(string name = null, Action<T> scene = null) where T : Component
     {
         GameObject obj = new GameObject(name ?? typeof(T).Name);
         obj.SetActive(false);
@@ -36,6 +36,7 @@ public abstract class GameTest
                 field.SetValue(component, new GameObject(field.Name).AddComponent(field.FieldType));
             }
         }
+        if (scene != null) scene(component);
         obj.SetActive(true);
         return component;
     }
