@@ -351,6 +351,8 @@ public class Level3Tests : Chapter1LevelTest
         }
         Assert.Equal(1, gameOver.ExecutionCount);
         Assert.Equal(3, shuffles);
+        // The last pick may still be on its way to the folder.
+        Host.Run(3f);
         Assert.Equal("11 / 11", folder.scoretext.text);
         Assert.DoesNotContain(Spawned.All, go => go != null && go.GetComponent<MagicCapAnimeController>() != null);
 
