@@ -68,6 +68,8 @@ public class ClockController_29 : MonoBehaviour {
 		var result = "";
 		int changeMin = (int)(deltatime)/ 60;
 		min += changeMin;
+		hour = (hour + min / 60) % 24;
+		min %= 60;
 
 		bool bIsAm = true;
 		// The default 14:32 shows "02:32" with PM.

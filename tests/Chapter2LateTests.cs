@@ -340,15 +340,16 @@ public class Level29Tests : Chapter2LateTest
     public void ClockRunsOnFromTheTimeItIsSetAndBlinksItsColon()
     {
         ClockController_29 clock = Build().ClockControl;
-        clock.ChangeTime(9, 5);
+        clock.ChangeTime(10, 59);
         Host.Run(0.6f);
-        Assert.Equal("09 05", clock.TextDigital_time.text);
+        Assert.Equal("10 59", clock.TextDigital_time.text);
         Assert.Equal("AM", clock.TextDigital_am.text);
         Assert.Equal("", clock.TextDigital_pm.text);
+        // The minutes run on into the next hour.
         Host.Run(124.6f);
-        Assert.Equal("09:07", clock.TextDigital_time.text);
-        Assert.Equal(318f, clock.Pointer_min.transform.localRotation.eulerAngles.z, 2);
-        Assert.Equal(206.5f, clock.Pointer_hour.transform.localRotation.eulerAngles.z, 2);
+        Assert.Equal("11:01", clock.TextDigital_time.text);
+        Assert.Equal(354f, clock.Pointer_min.transform.localRotation.eulerAngles.z, 2);
+        Assert.Equal(149.5f, clock.Pointer_hour.transform.localRotation.eulerAngles.z, 2);
     }
 
     [Fact]
@@ -504,6 +505,7 @@ public class Level210Tests : Chapter2LateTest
         Assert.Equal(1, Ran("MenuBlock11"));
         Host.Run(1f);
         Assert.Equal(1, Ran("FailBlock"));
+        Assert.Equal(0, Ran("SucessBlock"));
         Assert.Equal(1f, Alpha(level.BoySmileCry));
         Host.Run(10f);
         Assert.Equal(1f, level.posteffect.chromaticAberration.settings.intensity);
