@@ -391,3 +391,123 @@ public class Level24Tests : Chapter2MusicTest
         Assert.Equal("Level2_Ending1", SceneManager.GetActiveScene().name);
     }
 }
+
+public class Level25Tests : Chapter2MusicTest
+{
+    LevelController_25 level;
+
+    void Piano()
+    {
+        level = Level<LevelController_25>();
+        level.PushButtonTime = new[] { 1f, 2f, 3f };
+        level.Girl.AddComponent<Animator>();
+        level.Boy.AddComponent<Animator>();
+        foreach (AudioSource music in new[] { level.BgMusic, level.OriginMusic, level.PlayerMusic }) music.clip = new AudioClip { length = 60 };
+        level.IndicationFrame.AddComponent<SpriteRenderer>().color = new Color(1, 1, 1, 0);
+        new GameObject("Text").AddComponent<Text>().transform.SetParent(level.TeachBubbleObj.transform, false);
+        Host.AddResource("TeachBubble", level.TeachBubbleObj);
+        Host.Frame();
+        level.OnForeSayDone();
+    }
+
+    static void Tap()
+    {
+        Host.SetMouseButton(0, true);
+        Host.Frame();
+        Host.SetMouseButton(0, false);
+        Host.Frame();
+    }
+
+    // The talk before each try ends with MusicStart; the player's click starts the music.
+    void Try()
+    {
+        level.MusicStart();
+        Host.Frame();
+        Tap();
+    }
+
+    string State(GameObject who) { return who.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Talk") ? "Talk" : "other"; }
+
+    [Fact]
+    public void ClicksOnTheBeatPlayTheSongToTheKissAndOpenLevel26()
+    {
+        Piano();
+        Assert.Equal(1, Ran("Talk1"));
+        Assert.Equal(5, GameController._instance.Chapter2_MaxLevel);
+        Assert.True(GameController._instance.Chapter2_AlbumState[3]);
+        // A note let pass is a miss: the music stops and the fail talk runs.
+        Try();
+        Assert.True(level.BgMusic.isPlaying);
+        Host.Run(1.5f);
+        Assert.Equal(1, Ran("FailTalk1"));
+        Assert.False(level.BgMusic.isPlaying);
+        Assert.Equal("Talk", State(level.Girl));
+
+        Try();
+        float start = Time.time;
+        foreach (float note in level.PushButtonTime)
+        {
+            Host.Run(note - 0.25f - (Time.time - start));
+            Tap();
+        }
+        Assert.Equal(1, Ran("FailTalk1"));
+        Assert.True(level.Girl.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Kiss"));
+        Assert.True(level.Boy.GetComponent<Animator>().GetBool("IsKissed"));
+        Host.Run(1.5f);
+        Assert.Equal(0, Ran("SucessBlock"));
+        Host.Run(0.6f);
+        Assert.Equal(1, Ran("SucessBlock"));
+        Host.Run(4.2f);
+        Assert.Equal(1, level.OriginMusic.volume);
+        Assert.Equal(0, level.BgMusic.volume);
+        level.NextLevel();
+        Host.Frame();
+        Assert.Equal("level2-6", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void RepeatedMissesBringTheLongerTalkAndTheHints()
+    {
+        Piano();
+        SpriteRenderer frame = level.IndicationFrame.GetComponent<SpriteRenderer>();
+        // Every third miss runs the second fail talk and adds a hint level.
+        for (int miss = 1; miss <= 6; miss++)
+        {
+            Try();
+            Tap();
+        }
+        Assert.Equal(4, Ran("FailTalk1"));
+        Assert.Equal(2, Ran("FailTalk2"));
+        // From two rounds of misses the demo shows the frame, flashing on each note.
+        level.AutoPlay();
+        Host.Run(0.5f);
+        Assert.Equal(0.2f, frame.color.a, 3);
+        Host.Run(0.55f);
+        Assert.InRange(frame.color.a, 0.21f, 1f);
+        RunUntil(() => Ran("FailTalk3") == 1, 5);
+        Assert.Equal(0, frame.color.a);
+
+        // From three rounds the frame shows in the player's own try too.
+        for (int miss = 1; miss <= 3; miss++)
+        {
+            Try();
+            Tap();
+        }
+        Try();
+        Host.Frame();
+        Assert.Equal(0.2f, frame.color.a, 3);
+        Tap();
+        Assert.Equal(0, level.TeachBubbleCanvas.transform.childCount);
+
+        // From five rounds a countdown of 3, 2, 1 leads into each note.
+        for (int miss = 1; miss <= 5; miss++)
+        {
+            Try();
+            Tap();
+        }
+        Try();
+        Host.Run(0.9f);
+        Assert.Equal(3, level.TeachBubbleCanvas.transform.childCount);
+        Assert.Equal("1", level.TeachBubbleCanvas.transform.GetChild(2).GetChild(0).GetComponent<Text>().text);
+    }
+}
