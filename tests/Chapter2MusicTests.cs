@@ -184,6 +184,7 @@ public class Level23Tests : Chapter2MusicTest
         At("p0", 3, 0, level.PathContainer.transform);
         At("p1", 3, 3, level.PathContainer.transform);
         At("p2", 0, 3, level.PathContainer.transform);
+        FungusManager.Instance.MusicManager.GetComponent<AudioSource>().clip = new AudioClip { length = 60 };
         Host.Frame();
         level.LoadDataFromGameControl();
         level.OnForeSayDone();
@@ -509,5 +510,96 @@ public class Level25Tests : Chapter2MusicTest
         Host.Run(0.9f);
         Assert.Equal(3, level.TeachBubbleCanvas.transform.childCount);
         Assert.Equal("1", level.TeachBubbleCanvas.transform.GetChild(2).GetChild(0).GetComponent<Text>().text);
+    }
+}
+
+public class Level26Tests : Chapter2MusicTest
+{
+    LevelController_26 level;
+
+    // Items of a round's container; "Calender1" has two copies that count as one.
+    ItemClickTrigger_26[] Items(GameObject container, params string[] names)
+    {
+        ItemClickTrigger_26[] items = new ItemClickTrigger_26[names.Length];
+        for (int i = 0; i < names.Length; i++)
+        {
+            GameObject item = At(names[i], i, 0, container.transform);
+            item.AddComponent<SpriteRenderer>();
+            items[i] = item.AddComponent<ItemClickTrigger_26>();
+        }
+        return items;
+    }
+
+    void Room()
+    {
+        level = Level<LevelController_26>();
+        ItemClickTrigger_26[] first = Items(level.ObjContainer1, "cup", "Calender1", "Calender1", "book");
+        level.Calendar1_Objs = new[] { first[1], first[2] };
+        Items(level.ObjContainer2, "a2", "b2", "c2", "d2");
+        Items(level.ObjContainer3, "a3", "b3", "c3", "d3", "e3");
+        Items(level.ObjContainer4, "a4", "b4");
+        level.Calendar2_Objs = level.Phone1_Objs = level.Phone2_Objs = new ItemClickTrigger_26[0];
+        FungusManager.Instance.MusicManager.GetComponent<AudioSource>().clip = new AudioClip { length = 60 };
+        Host.Frame();
+        level.LoadDataFromGameControl();
+        level.OnForeSayDone();
+    }
+
+    // Clicks an item; its block runs, then ends with TalkDone.
+    void Pick(string name, bool talkDone = true)
+    {
+        Host.Frame();
+        Host.Click(GameObject.Find(name));
+        Assert.Equal(1, Ran(name));
+        if (talkDone) level.TalkDone();
+    }
+
+    [Fact]
+    public void FourRoundsOfItemsEachClickRunningItsBlockThenTheSuccessTalk()
+    {
+        Room();
+        Assert.Equal(6, GameController._instance.Chapter2_MaxLevel);
+        Assert.True(FungusManager.Instance.MusicManager.GetComponent<AudioSource>().isPlaying);
+        Assert.Equal(1, Ran("MenuBlcok"));
+        // Hovering grows an item; a click runs its block and closes it.
+        GameObject cup = GameObject.Find("cup");
+        Host.Hover(cup);
+        Host.Run(0.5f);
+        Assert.Equal(1.01f, cup.transform.localScale.x, 4);
+        Pick("cup", false);
+        Assert.False(cup.GetComponent<BoxCollider2D>().enabled);
+        // Until the talk is done, other clicks count for nothing.
+        Host.Click(GameObject.Find("book"));
+        Assert.Equal(0, Ran("book"));
+        level.TalkDone();
+        Assert.Equal(2, Ran("MenuBlcok"));
+        Pick("Calender1");
+        foreach (ItemClickTrigger_26 copy in level.Calendar1_Objs) Assert.False(copy.GetComponent<BoxCollider2D>().enabled);
+        Pick("book");
+        Host.Run(4.1f);
+        Assert.Equal(0, Alpha(cup));
+        foreach (string name in new[] { "a2", "b2", "c2", "d2", "a3", "b3", "c3", "d3", "e3", "a4" })
+        {
+            Pick(name);
+            Assert.Equal(0, Ran("SucessBlock"));
+            Host.Run(name == "d2" || name == "e3" ? 4.1f : 0.1f);
+        }
+        Pick("b4");
+        Host.Frame();
+        Assert.Equal(1, Ran("SucessBlock"));
+        flow.SetBooleanVariable("IsSuccess", true);
+        level.NextLevel();
+        Host.Frame();
+        Assert.Equal("level2-7", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void WithoutSuccessTheRoomLoadsTheFirstEnding()
+    {
+        Room();
+        level.NextLevel();
+        Host.Frame();
+        Assert.Equal(6, GameController._instance.Chapter2EndLevel);
+        Assert.Equal("Level2_Ending1", SceneManager.GetActiveScene().name);
     }
 }
