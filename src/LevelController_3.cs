@@ -1126,7 +1126,8 @@ public class LevelController_3 : MonoBehaviour {
 
 		yield return new WaitForSeconds(1f);
 
-		StoreInCapObj.GetComponent<StoreController>().MoveToFolder();
+		if(StoreInCapObj!=null)
+			StoreInCapObj.GetComponent<StoreController>().MoveToFolder();
 
 	}
 
