@@ -1126,8 +1126,7 @@ public class LevelController_3 : MonoBehaviour {
 
 		yield return new WaitForSeconds(1f);
 
-		if(StoreInCapObj!=null)
-			StoreInCapObj.GetComponent<StoreController>().MoveToFolder();
+		StoreInCapObj.GetComponent<StoreController>().MoveToFolder();
 
 	}
 

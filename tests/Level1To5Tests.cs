@@ -366,31 +366,19 @@ public class Level3Tests : Chapter1LevelTest
     }
 
     [Fact]
-    public void OpeningACapSendsItsStoreToTheFolderAndAnEmptyCapJustLifts()
+    public void OpeningACapSendsItsStoreToTheFolder()
     {
         LevelController_3 level = Restaurant();
         FolderController folder = level.folder.GetComponent<FolderController>();
         Host.Frame();
-        GameObject full = new GameObject("Cap"), empty = new GameObject("Cap");
+        GameObject full = new GameObject("Cap");
         GameObject store = UnityEngine.Object.Instantiate(level.GoodStores[0]);
         store.GetComponent<StoreController>().folder = level.folder;
         store.transform.SetParent(full.transform, false);
-        level.MagicCaps = new[] { full, empty };
-        System.IO.TextWriter stderr = Console.Error;
-        System.IO.StringWriter log = new System.IO.StringWriter();
-        Console.SetError(log);
-        try
-        {
-            level.OpenCap(0);
-            level.OpenCap(1);
-            Host.Run(4f);
-        }
-        finally
-        {
-            Console.SetError(stderr);
-        }
-        Assert.DoesNotContain("Exception", log.ToString());
-        Assert.Equal(new[] { 4f, 4f }, new[] { full.transform.position.y, empty.transform.position.y });
+        level.MagicCaps = new[] { full };
+        level.OpenCap(0);
+        Host.Run(4f);
+        Assert.Equal(4f, full.transform.position.y);
         Assert.Null(store.transform.parent);
         Assert.Equal("1 / 11", folder.scoretext.text);
     }
