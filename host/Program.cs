@@ -46,13 +46,9 @@ static class Program
         Host.Frame();
         PrintTitle(true);
 
-        // The player opens the chapter select and picks chapter 1; the StoryStart block ends by calling LoadScene.
+        // The player opens the chapter select.
         title.GameStartButton();
         PrintTitle(false);
-        new GameObject("Story1").AddComponent<MyEventTrigger>().TriggerWithObjName();
-        Console.WriteLine("Title | StoryStart ran: " + title.GetComponent<Flowchart>().FindBlock("StoryStart").ExecutionCount);
-        title.LoadScene();
-        Host.Frame();
     }
 
     static void AddSoundResources()
