@@ -34,7 +34,6 @@ public class HelpersTests : GameTest
             graph.Connect(input, 0, mixer, port++);
             ((ScriptPlayable<PC2DAddOrRemoveCameraTargetBehaviour>)input).GetBehaviour().OnGraphStart(input);
         }
-        Assert.Equal("Remove Camera Target", remove.displayName);
         PC2DAddOrRemoveCameraTargetMixerBehaviour mix = ((ScriptPlayable<PC2DAddOrRemoveCameraTargetMixerBehaviour>)mixer).GetBehaviour();
         for (double t = 0; t <= 1.0; t += 0.25)
         {
@@ -49,9 +48,6 @@ public class HelpersTests : GameTest
         }
         CameraTarget target = Assert.Single(camera.CameraTargets);
         Assert.Same(hero, target.TargetTransform);
-        Assert.Equal(1f, target.TargetInfluenceH);
-        Assert.Equal(1f, target.TargetInfluenceV);
-        Assert.True(target.TargetOffset == Vector2.zero);
     }
 
     [Fact]

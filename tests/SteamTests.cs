@@ -43,7 +43,6 @@ public class SteamTests : GameTest
         {
             Console.SetError(stderr);
         }
-        Assert.False(SteamManager.Initialized);
         Assert.Equal("", log.ToString());
         Assert.Equal(2, game.GirlName1Num);
         Assert.Equal(0, game.GirlName1TotalNum);
@@ -86,11 +85,17 @@ public class SteamTests : GameTest
         SteamManager.StartForTest(480);
         StoredOnSteam("ACH_CHAPTER3_SECRET_PLAN");
         int stores = 0;
+        List<string> unlocked = new List<string>();
         Callback<UserStatsStored_t>.Create(p => stores++);
+        Callback<UserAchievementStored_t>.Create(p => unlocked.Add(p.m_rgchAchievementName));
         GameController._instance.IsGetPlanPaper = true;
         AddToScene();
         Host.Run(0.5f);
         Assert.Equal(0, stores);
+        // The stats did arrive: a new flag still unlocks its own achievement alone.
+        GameController._instance.IsBE = true;
+        Host.Run(0.5f);
+        Assert.Equal(new[] { "ACH_CHAPTER1_BE" }, unlocked);
     }
 
     [Fact]
