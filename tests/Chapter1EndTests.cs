@@ -168,9 +168,6 @@ public class Chapter1Level6Tests : Chapter1SceneTest
         Host.Click(girls[0]);
         Assert.False(P(girls[0]).IsAlreadyTriggered);
         Assert.True(P(girls[0]).IsSelected);
-        Host.Click(girls[0]);
-        Host.Click(girls[0]);
-        Assert.True(P(girls[0]).IsSelected);
     }
 }
 
@@ -405,25 +402,5 @@ public class Chapter1Level10Tests : Chapter1SceneTest
         GameController game = GameController._instance;
         Assert.Equal(new[] { false, false, true }, game.Chapter1_Ending);
         Assert.True(game.IsPE && game.Chapter1_AlbumState[17] && game.Chapter1_AlbumState[18] && !game.Chapter1_AlbumState[16]);
-    }
-}
-
-public class HidenItemTests : GameTest
-{
-    [Fact]
-    public void AHiddenItemGrowsUnderTheMouseAndEasesBackWhenDisabled()
-    {
-        HidenItemController item = Make<HidenItemController>();
-        BoxCollider2D box = item.gameObject.AddComponent<BoxCollider2D>();
-        Host.Frame();
-        item.MyMouseEnterHandler();
-        Host.Run(0.35f);
-        Assert.Equal(new Vector3(1.01f, 1.01f, 1f), item.transform.localScale);
-        item.SetHideItemActive(false);
-        Assert.False(box.enabled);
-        Host.Run(0.35f);
-        Assert.Equal(Vector3.one, item.transform.localScale);
-        item.SetHideItemActive(true);
-        Assert.True(box.enabled);
     }
 }

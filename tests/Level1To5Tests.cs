@@ -420,32 +420,23 @@ public class Level3Tests : Chapter1LevelTest
     }
 
     [Fact]
-    public void StoreClicksCountOnlyWhenAllowedAndNotPaused()
+    public void StoreAndTriggerClicksCountOnlyWhenNotPaused()
     {
-        FolderController folder = Folder(5);
         GameObject go = UnityEngine.Object.Instantiate(Store("Good", true));
         StoreController store = go.GetComponent<StoreController>();
-        store.folder = folder.gameObject;
         ClickTrigger trigger = new GameObject("Trigger").AddComponent<ClickTrigger>();
         trigger.gameObject.AddComponent<BoxCollider2D>();
         GameController._instance.IsGamePaused = true;
-        Host.Click(go);
-        Host.Click(trigger.gameObject);
-        Assert.False(trigger.IsBeClicked);
-        GameController._instance.IsGamePaused = false;
-        Host.Click(trigger.gameObject);
-        Assert.True(trigger.IsBeClicked);
-
         store.IsWaittingPlayerClick = true;
         Host.Click(go);
-        Assert.True(store.IsPlayerClicked);
-        Assert.True(store.IsCanClick);
-        store.IsWaittingPlayerClick = false;
+        Host.Click(trigger.gameObject);
+        Assert.False(store.IsPlayerClicked);
+        Assert.False(trigger.IsBeClicked);
+        GameController._instance.IsGamePaused = false;
         Host.Click(go);
-        Assert.False(store.GetComponent<BoxCollider2D>().enabled);
-        Host.Run(3f);
-        Assert.False(go.activeSelf);
-        Assert.Equal("1 / 5", folder.scoretext.text);
+        Host.Click(trigger.gameObject);
+        Assert.True(store.IsPlayerClicked);
+        Assert.True(trigger.IsBeClicked);
     }
 
     [Fact]

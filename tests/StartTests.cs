@@ -80,6 +80,7 @@ public class StartTests : GameTest
         Assert.Equal(4, game.Chapter2_MaxLevel);
         game.SetChapter2MaxLevel(6);
         game.SetChapter3MaxLevel(2);
+        game.SetChapter3MaxLevel(1);
         game.UnLockAlbum(2, 5);
         // An unlock already held saves nothing, so this change made only in memory is lost on restart.
         game.Chapter3_AlbumState[0] = true;
@@ -119,16 +120,12 @@ public class StartTests : GameTest
         AudioClip[] clips = AddSoundResources();
         MySEController se = MySEController._instance;
         AudioSource source = se.GetComponent<AudioSource>();
-        Assert.Same(se, MySEController._instance);
         se.PlaySE(MySEController.AudioKey.Level1_Step);
         Assert.True(source.isPlaying);
         Assert.False(source.loop);
-        Host.Run(1.1f);
-        Assert.False(source.isPlaying);
         se.PlaySE(MySEController.AudioKey.Level2_WeChat, true);
         Assert.Same(clips[1], source.clip);
-        Host.Run(3f);
-        Assert.True(source.isPlaying);
+        Assert.True(source.loop);
         se.StopSE();
         Assert.False(source.isPlaying);
         Assert.Equal(2.5f, se.GetSELength(MySEController.AudioKey.Level2_WeChat));

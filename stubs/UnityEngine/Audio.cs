@@ -25,7 +25,7 @@ namespace UnityEngine
             get { return (playing && clip != null && (loop || Time.time - startTime < clip.length)) || Time.time < oneShotEnd; }
         }
         public void Play() { playing = true; startTime = Time.time; }
-        public void Stop() { playing = false; }
+        public void Stop() { playing = false; oneShotEnd = float.MinValue; }
         public void PlayOneShot(AudioClip clip) { oneShotEnd = Math.Max(oneShotEnd, Time.time + clip.length); }
     }
 }
