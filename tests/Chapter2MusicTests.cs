@@ -225,8 +225,7 @@ public class Level23Tests : Chapter2MusicTest
         Assert.Equal(0, Alpha(level.Boy_Watch));
         Assert.True(Vector3.Distance(first.transform.position, new Vector3(3, 0, 0)) < 0.2f);
         Host.Run(2);
-        Assert.Equal(3, first.transform.position.x, 3);
-        Assert.InRange(first.transform.position.y, 2f, 3f);
+        Assert.True(Vector3.Distance(first.transform.position, new Vector3(3, 3, 0)) < 0.2f);
         Assert.Equal(0, Ran("SucessBlock2"));
 
         CatchWaves(2, 3, 3);

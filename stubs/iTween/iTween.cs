@@ -1,4 +1,4 @@
-// Stand-in for iTween: each tween is a component on its target, run by the player loop over its time or speed; it sets the end value, then sends "oncomplete".
+// Stand-in for iTween: each running tween is an iTween component on its target, stepped by the player loop from start to end.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -7,356 +7,255 @@ using UnityEngine.UI;
 
 public class iTween : MonoBehaviour
 {
-    public enum EaseType { linear, easeInCubic, easeOutCubic, easeInOutCubic, easeInOutSine, easeInOutCirc, easeOutExpo }
-    public enum LoopType { none, loop, pingPong }
+    public enum EaseType { linear, easeInCubic, easeOutCubic, easeInOutCubic, easeInOutSine, easeInOutCirc }
+    public enum LoopType { loop, pingPong }
 
-    static readonly List<iTween> tweens = new List<iTween>();
+    string kind;
+    Hashtable args;
+    bool forChild, begun, finished, back;
+    Func<object> readStart;
+    Func<object, object> makeEnd;
+    Action<object> write;
+    object start, end;
+    float length, elapsed;
 
-    public string type, method;
-    public Hashtable tweenArguments;
-    public bool isRunning;
-    bool reverse, disposed, isLocal;
-    float time, runningTime, percentage;
-    EaseType easeType;
-    LoopType loopType;
-    Space space;
-    Vector3[] vector3s = new Vector3[4];
-    Vector3[] path;
-    Color[] colors = new Color[2];
-    float[] floats = new float[2];
-
-    public static Hashtable Hash(params object[] args)
+    public static Hashtable Hash(params object[] pairs)
     {
-        if (args.Length % 2 != 0)
-        {
-            Debug.LogError("Tween Error: Hash requires an even number of arguments!");
-            return null;
-        }
-        Hashtable hash = new Hashtable(args.Length / 2);
-        for (int i = 0; i < args.Length; i += 2) hash.Add(args[i], args[i + 1]);
-        return hash;
-    }
-
-    public static void ColorTo(GameObject target, Color color, float time) { ColorTo(target, Hash("color", color, "time", time)); }
-
-    public static void ColorTo(GameObject target, Hashtable args)
-    {
-        args = CleanArgs(args);
-        if (!args.Contains("includechildren") || (bool)args["includechildren"])
-        {
-            for (int i = 0; i < target.transform.childCount; i++)
-            {
-                Hashtable copy = (Hashtable)args.Clone();
-                copy["ischild"] = true;
-                ColorTo(target.transform.GetChild(i).gameObject, copy);
-            }
-        }
-        if (!args.Contains("easetype")) args["easetype"] = EaseType.linear;
-        Launch(target, args, "color", "to");
-    }
-
-    // Moves the colour one frame toward `color` by a smooth damp over 5% of `time`; time 0 sets it at once.
-    public static void ColorUpdate(GameObject target, Color color, float time)
-    {
-        for (int i = 0; i < target.transform.childCount; i++) ColorUpdate(target.transform.GetChild(i).gameObject, color, time);
-        Color c;
-        if (!GetColor(target, out c)) return;
-        if (time > 0f)
-        {
-            float smooth = time * 0.05f;
-            color = new Color(SmoothDamp(c.r, color.r, smooth), SmoothDamp(c.g, color.g, smooth), SmoothDamp(c.b, color.b, smooth), SmoothDamp(c.a, color.a, smooth));
-        }
-        SetColor(target, color);
+        Hashtable h = new Hashtable();
+        for (int i = 0; i + 1 < pairs.Length; i += 2) h[pairs[i]] = pairs[i + 1];
+        return h;
     }
 
     public static void MoveTo(GameObject target, Vector3 position, float time) { MoveTo(target, Hash("position", position, "time", time)); }
-    public static void MoveTo(GameObject target, Hashtable args) { Launch(target, CleanArgs(args), "move", "to"); }
     public static void MoveBy(GameObject target, Vector3 amount, float time) { MoveBy(target, Hash("amount", amount, "time", time)); }
-    public static void MoveBy(GameObject target, Hashtable args) { Launch(target, CleanArgs(args), "move", "by"); }
     public static void ScaleTo(GameObject target, Vector3 scale, float time) { ScaleTo(target, Hash("scale", scale, "time", time)); }
-    public static void ScaleTo(GameObject target, Hashtable args) { Launch(target, CleanArgs(args), "scale", "to"); }
-    public static void RotateTo(GameObject target, Hashtable args) { Launch(target, CleanArgs(args), "rotate", "to"); }
-    public static void RotateBy(GameObject target, Hashtable args) { Launch(target, CleanArgs(args), "rotate", "by"); }
-    public static void ValueTo(GameObject target, Hashtable args) { Launch(target, CleanArgs(args), "value", "to"); }
+    public static void ColorTo(GameObject target, Color color, float time) { ColorTo(target, Hash("color", color, "time", time)); }
 
-    public static void Stop(GameObject target)
+    public static void MoveTo(GameObject target, Hashtable args)
     {
-        tweens.RemoveAll(t => t == null);
-        foreach (iTween item in tweens.ToArray()) if (item.gameObject == target) item.Dispose();
+        Transform t = target.transform;
+        bool local = args.Contains("islocal") && (bool)args["islocal"];
+        Action<Vector3> place = p => { if (local) t.localPosition = p; else t.position = p; };
+        if (!args.Contains("path"))
+        {
+            Add(target, "move", args, () => local ? t.localPosition : t.position, s => Pick(args, "position", (Vector3)s), v => place((Vector3)v));
+            return;
+        }
+        // A path tween runs over the distance along its points, so "speed" is kept all the way.
+        List<Vector3> points = new List<Vector3>();
+        Add(target, "move", args, () =>
+        {
+            if (!args.Contains("movetopath") || (bool)args["movetopath"]) points.Add(local ? t.localPosition : t.position);
+            foreach (Transform p in (Transform[])args["path"]) points.Add(local ? p.localPosition : p.position);
+            return 0f;
+        }, s => PathLength(points), v => place(PathPoint(points, (float)v)));
     }
+
+    public static void MoveBy(GameObject target, Hashtable args)
+    {
+        Transform t = target.transform;
+        bool world = args.Contains("space") && (Space)args["space"] == Space.World;
+        Vector3 moved = Vector3.zero;
+        Add(target, "move", args, () => Vector3.zero, s => Pick(args, "amount", Vector3.zero), v =>
+        {
+            if (world) t.position += (Vector3)v - moved;
+            else t.Translate((Vector3)v - moved);
+            moved = (Vector3)v;
+        });
+    }
+
+    public static void ScaleTo(GameObject target, Hashtable args)
+    {
+        Transform t = target.transform;
+        Add(target, "scale", args, () => t.localScale, s => Pick(args, "scale", (Vector3)s), v => t.localScale = (Vector3)v);
+    }
+
+    // Each angle turns the short way round to its target.
+    public static void RotateTo(GameObject target, Hashtable args)
+    {
+        Transform t = target.transform;
+        Add(target, "rotate", args, () => t.rotation.eulerAngles, s =>
+        {
+            Vector3 a = (Vector3)s, d = Pick(args, "rotation", a) - a;
+            return a + new Vector3(Wrap(d.x), Wrap(d.y), Wrap(d.z));
+        }, v => t.rotation = Quaternion.Euler((Vector3)v));
+    }
+
+    // The amount is in whole turns.
+    public static void RotateBy(GameObject target, Hashtable args)
+    {
+        Transform t = target.transform;
+        Space space = args.Contains("space") ? (Space)args["space"] : Space.Self;
+        Vector3 turned = Vector3.zero;
+        Add(target, "rotate", args, () => Vector3.zero, s => Pick(args, "amount", Vector3.zero) * 360f, v =>
+        {
+            t.Rotate((Vector3)v - turned, space);
+            turned = (Vector3)v;
+        });
+    }
+
+    // The value goes to "onupdate" each frame, the end value included.
+    public static void ValueTo(GameObject target, Hashtable args)
+    {
+        iTween tween = Add(target, "value", args, () => args["from"] is Vector3 ? args["from"] : Num(args["from"]), s => s is Vector3 ? args["to"] : Num(args["to"]), null);
+        tween.write = v => tween.Send("onupdate", v);
+    }
+
+    // The target and all its children fade; only the target's own tween sends "oncomplete".
+    public static void ColorTo(GameObject target, Hashtable args)
+    {
+        Each(target, g =>
+        {
+            iTween tween = Add(g, "color", args, () => GetColor(g), s => args.Contains("color") ? args["color"] : s, v => SetColor(g, (Color)v));
+            tween.forChild = g != target;
+        });
+    }
+
+    // Time 0 sets the colour at once; otherwise the colour goes deltaTime/time of the way there.
+    public static void ColorUpdate(GameObject target, Color color, float time)
+    {
+        Each(target, g => SetColor(g, time > 0f ? Color.Lerp(GetColor(g), color, Time.deltaTime / time) : color));
+    }
+
+    public static void Stop(GameObject target) { Stop(target, false); }
 
     public static void Stop(GameObject target, bool includechildren)
     {
-        Stop(target);
-        if (!includechildren) return;
-        for (int i = 0; i < target.transform.childCount; i++) Stop(target.transform.GetChild(i).gameObject, true);
+        foreach (iTween tween in target.GetComponentsInChildren<iTween>(true))
+            if (includechildren || tween.gameObject == target) tween.End();
     }
 
-    static Hashtable CleanArgs(Hashtable args)
+    // A newer tween of the same kind replaces the one running on the object.
+    static iTween Add(GameObject target, string kind, Hashtable args, Func<object> readStart, Func<object, object> makeEnd, Action<object> write)
     {
-        Hashtable clean = new Hashtable(args.Count);
-        foreach (DictionaryEntry e in args)
-            clean[e.Key] = e.Value is int ? (float)(int)e.Value : e.Value is double ? (float)(double)e.Value : e.Value;
-        return clean;
-    }
-
-    static void Launch(GameObject target, Hashtable args, string type, string method)
-    {
-        tweens.RemoveAll(t => t == null);
+        foreach (iTween old in target.GetComponentsInChildren<iTween>(true))
+            if (old.gameObject == target && old.kind == kind) old.End();
         iTween tween = target.AddComponent<iTween>();
-        tween.type = type;
-        tween.method = method;
-        tween.tweenArguments = args;
-        tween.time = args.Contains("time") ? (float)args["time"] : 1f;
-        tween.easeType = args.Contains("easetype") ? (EaseType)args["easetype"] : EaseType.easeOutExpo;
-        tween.loopType = args.Contains("looptype") ? (LoopType)args["looptype"] : LoopType.none;
-        tween.space = args.Contains("space") ? (Space)args["space"] : Space.Self;
-        tween.isLocal = args.Contains("islocal") && (bool)args["islocal"];
-        tweens.Add(tween);
-    }
-
-    void Start()
-    {
-        if (disposed) return;
-        ConflictCheck();
-        if (disposed) return;
-        GenerateTargets();
-        isRunning = true;
-    }
-
-    // A newer tween of the same kind replaces a running one, unless their arguments are the same.
-    void ConflictCheck()
-    {
-        if (type == "value") return;
-        foreach (iTween item in tweens.ToArray())
-        {
-            if (item == this || item.gameObject != gameObject || !item.isRunning || item.type != type || item.method != method) continue;
-            bool same = item.tweenArguments.Count == tweenArguments.Count;
-            foreach (DictionaryEntry e in tweenArguments)
-                if (!item.tweenArguments.Contains(e.Key) || !Equals(item.tweenArguments[e.Key], e.Value)) same = false;
-            if (same) { Dispose(); return; }
-            item.Dispose();
-        }
-    }
-
-    Vector3 Vector3Arg(string key, Vector3 current)
-    {
-        if (tweenArguments.Contains(key)) return tweenArguments[key] is Transform ? ((Transform)tweenArguments[key]).position : (Vector3)tweenArguments[key];
-        if (tweenArguments.Contains("x")) current.x = (float)tweenArguments["x"];
-        if (tweenArguments.Contains("y")) current.y = (float)tweenArguments["y"];
-        if (tweenArguments.Contains("z")) current.z = (float)tweenArguments["z"];
-        return current;
-    }
-
-    void GenerateTargets()
-    {
-        Transform t = transform;
-        switch (type + method)
-        {
-            case "colorto":
-                GetColor(gameObject, out colors[0]);
-                colors[1] = tweenArguments.Contains("color") ? (Color)tweenArguments["color"] : colors[0];
-                break;
-            case "moveto":
-                vector3s[0] = isLocal ? t.localPosition : t.position;
-                if (tweenArguments.Contains("path"))
-                {
-                    List<Vector3> points = new List<Vector3>();
-                    if (!tweenArguments.Contains("movetopath") || (bool)tweenArguments["movetopath"]) points.Add(vector3s[0]);
-                    foreach (Transform p in (Transform[])tweenArguments["path"]) points.Add(isLocal ? p.localPosition : p.position);
-                    path = points.ToArray();
-                    float length = 0f;
-                    for (int i = 1; i < path.Length; i++) length += Vector3.Distance(path[i - 1], path[i]);
-                    SetTimeBySpeed(length);
-                }
-                else
-                {
-                    vector3s[1] = Vector3Arg("position", vector3s[0]);
-                    SetTimeBySpeed(Vector3.Distance(vector3s[0], vector3s[1]));
-                }
-                break;
-            case "moveby":
-                vector3s[1] = Vector3Arg("amount", Vector3.zero);
-                SetTimeBySpeed(vector3s[1].magnitude);
-                break;
-            case "scaleto":
-                vector3s[0] = t.localScale;
-                vector3s[1] = Vector3Arg("scale", vector3s[0]);
-                SetTimeBySpeed(Vector3.Distance(vector3s[0], vector3s[1]));
-                break;
-            case "rotateto":
-                vector3s[0] = isLocal ? t.localRotation.eulerAngles : t.rotation.eulerAngles;
-                Vector3 to = Vector3Arg("rotation", vector3s[0]);
-                vector3s[1] = new Vector3(Clerp(vector3s[0].x, to.x, 1), Clerp(vector3s[0].y, to.y, 1), Clerp(vector3s[0].z, to.z, 1));
-                break;
-            case "rotateby":
-                vector3s[1] = Vector3Arg("amount", Vector3.zero) * 360f;
-                break;
-            case "valueto":
-                if (tweenArguments["from"] is Vector3) { vector3s[0] = (Vector3)tweenArguments["from"]; vector3s[1] = (Vector3)tweenArguments["to"]; }
-                else { floats[0] = (float)tweenArguments["from"]; floats[1] = (float)tweenArguments["to"]; }
-                break;
-        }
-    }
-
-    void SetTimeBySpeed(float distance)
-    {
-        if (tweenArguments.Contains("speed")) time = Math.Abs(distance) / (float)tweenArguments["speed"];
+        tween.kind = kind;
+        tween.args = args;
+        tween.readStart = readStart;
+        tween.makeEnd = makeEnd;
+        tween.write = write;
+        return tween;
     }
 
     void Update()
     {
-        if (!isRunning || disposed) return;
-        if (reverse ? percentage > 0f : percentage < 1f) TweenUpdate();
-        else TweenComplete();
-    }
-
-    void TweenUpdate()
-    {
-        object value = Apply();
-        CallBack("onupdate", type == "value" ? value : tweenArguments["onupdateparams"]);
-        runningTime += Time.deltaTime;
-        float p = time > 0f ? runningTime / time : 1f;
-        percentage = reverse ? 1f - p : p;
-    }
-
-    void TweenComplete()
-    {
-        isRunning = false;
-        percentage = percentage > 0.5f ? 1f : 0f;
-        object value = Apply();
-        if (type == "value") CallBack("onupdate", value);
-        if (loopType == LoopType.none) Dispose();
-        else
+        if (finished) return;
+        if (!begun)
         {
-            if (loopType == LoopType.loop) { percentage = 0f; Apply(); }
-            else reverse = !reverse;
-            runningTime = 0f;
-            isRunning = true;
+            begun = true;
+            start = readStart();
+            end = makeEnd(start);
+            length = args.Contains("speed") ? Distance(start, end) / Num(args["speed"]) : args.Contains("time") ? Num(args["time"]) : 1f;
         }
-        CallBack("oncomplete", tweenArguments["oncompleteparams"]);
-    }
-
-    object Apply()
-    {
-        Transform t = transform;
-        float p = percentage;
-        switch (type + method)
+        elapsed += Time.deltaTime;
+        if (elapsed + 1e-4f < length)
         {
-            case "colorto":
-                SetColor(gameObject, new Color(Ease(colors[0].r, colors[1].r, p), Ease(colors[0].g, colors[1].g, p), Ease(colors[0].b, colors[1].b, p), Ease(colors[0].a, colors[1].a, p)));
-                break;
-            case "moveto":
-                Vector3 pos = path != null ? PathPoint(Math.Clamp(Ease(0f, 1f, p), 0f, 1f)) : Ease(vector3s[0], vector3s[1], p);
-                if (isLocal) t.localPosition = pos;
-                else t.position = pos;
-                break;
-            case "moveby":
-                vector3s[2] = Ease(Vector3.zero, vector3s[1], p);
-                Vector3 delta = vector3s[2] - vector3s[3];
-                t.position += space == Space.World ? delta : t.rotation * delta;
-                vector3s[3] = vector3s[2];
-                break;
-            case "scaleto":
-                t.localScale = Ease(vector3s[0], vector3s[1], p);
-                break;
-            case "rotateto":
-                Quaternion rot = Quaternion.Euler(Ease(vector3s[0], vector3s[1], p));
-                if (isLocal) t.localRotation = rot;
-                else t.rotation = rot;
-                break;
-            case "rotateby":
-                vector3s[2] = Ease(Vector3.zero, vector3s[1], p);
-                t.Rotate(vector3s[2] - vector3s[3], space);
-                vector3s[3] = vector3s[2];
-                break;
-            case "valueto":
-                if (tweenArguments["from"] is Vector3) return Ease(vector3s[0], vector3s[1], p);
-                return Ease(floats[0], floats[1], p);
+            float k = Ease(elapsed / length);
+            write(Mix(start, end, back ? 1f - k : k));
+            return;
         }
-        return null;
+        if (!args.Contains("looptype"))
+        {
+            write(end);
+            End();
+            Send("oncomplete", args["oncompleteparams"]);
+            return;
+        }
+        elapsed = 0f;
+        if ((LoopType)args["looptype"] == LoopType.pingPong) back = !back;
+        write(back ? end : start);
     }
 
-    Vector3 PathPoint(float u)
+    void End()
     {
-        if (path.Length == 1) return path[0];
-        float f = u * (path.Length - 1);
-        int i = Math.Min((int)f, path.Length - 2);
-        return Vector3.LerpUnclamped(path[i], path[i + 1], f - i);
-    }
-
-    void CallBack(string callbackType, object param)
-    {
-        if (!tweenArguments.Contains(callbackType) || tweenArguments.Contains("ischild")) return;
-        GameObject target = tweenArguments.Contains(callbackType + "target") ? (GameObject)tweenArguments[callbackType + "target"] : gameObject;
-        if (target != null) target.SendMessage((string)tweenArguments[callbackType], param);
-    }
-
-    void Dispose()
-    {
-        disposed = true;
-        isRunning = false;
-        tweens.Remove(this);
+        finished = true;
         Destroy(this);
     }
 
-    // The colour iTween tints: a renderer's material colour, or a UI graphic's colour.
-    static bool GetColor(GameObject target, out Color color)
+    void Send(string key, object value)
     {
-        Renderer r = target.GetComponent<Renderer>();
-        Graphic g = target.GetComponent<Graphic>();
-        color = r != null ? r.material.color : g != null ? g.color : Color.white;
-        return r != null || g != null;
+        if (forChild || !args.Contains(key)) return;
+        GameObject to = args.Contains(key + "target") ? (GameObject)args[key + "target"] : gameObject;
+        if (to != null) to.SendMessage((string)args[key], value);
     }
 
-    static void SetColor(GameObject target, Color color)
+    float Ease(float k)
     {
-        Renderer r = target.GetComponent<Renderer>();
-        Graphic g = target.GetComponent<Graphic>();
-        if (r != null) r.material.color = color;
-        else if (g != null) g.color = color;
-    }
-
-    static float SmoothDamp(float current, float target, float smoothTime)
-    {
-        smoothTime = Math.Max(0.0001f, smoothTime);
-        float omega = 2f / smoothTime, x = omega * Time.deltaTime;
-        float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-        float change = current - target;
-        float output = target + (change + omega * change * Time.deltaTime) * exp;
-        if (target - current > 0f == output > target) output = target;
-        return output;
-    }
-
-    static float Clerp(float start, float end, float value)
-    {
-        if (end - start < -180f) return start + (360f - start + end) * value;
-        if (end - start > 180f) return start - (360f - end + start) * value;
-        return start + (end - start) * value;
-    }
-
-    Vector3 Ease(Vector3 a, Vector3 b, float p) { return new Vector3(Ease(a.x, b.x, p), Ease(a.y, b.y, p), Ease(a.z, b.z, p)); }
-
-    // The end points are exact; in between, the tween's easing curve.
-    float Ease(float start, float end, float v)
-    {
-        if (v == 0f || v == 1f) return v == 0f ? start : end;
-        end -= start;
-        switch (easeType)
+        switch (args.Contains("easetype") ? (EaseType)args["easetype"] : EaseType.easeOutCubic)
         {
-            case EaseType.easeInCubic: return end * v * v * v + start;
-            case EaseType.easeOutCubic: v--; return end * (v * v * v + 1) + start;
-            case EaseType.easeInOutCubic:
-                v /= 0.5f;
-                if (v < 1) return end / 2 * v * v * v + start;
-                v -= 2; return end / 2 * (v * v * v + 2) + start;
-            case EaseType.easeInOutSine: return -end / 2 * (MathF.Cos(MathF.PI * v) - 1) + start;
-            case EaseType.easeInOutCirc:
-                v /= 0.5f;
-                if (v < 1) return -end / 2 * (MathF.Sqrt(1 - v * v) - 1) + start;
-                v -= 2; return end / 2 * (MathF.Sqrt(1 - v * v) + 1) + start;
-            case EaseType.easeOutExpo: return end * (-MathF.Pow(2, -10 * v) + 1) + start;
-            default: return start + end * Math.Clamp(v, 0f, 1f);
+            case EaseType.easeInCubic: return k * k * k;
+            case EaseType.easeOutCubic: return 1f - Cube(1f - k);
+            case EaseType.easeInOutCubic: return k < 0.5f ? 4f * k * k * k : 1f - Cube(2f - 2f * k) / 2f;
+            case EaseType.easeInOutSine: return (1f - MathF.Cos(MathF.PI * k)) / 2f;
+            case EaseType.easeInOutCirc: return k < 0.5f ? (1f - MathF.Sqrt(1f - 4f * k * k)) / 2f : (1f + MathF.Sqrt(1f - (2f - 2f * k) * (2f - 2f * k))) / 2f;
+            default: return k;
         }
+    }
+
+    static float Cube(float x) { return x * x * x; }
+
+    static float Wrap(float degrees) { return ((degrees % 360f) + 540f) % 360f - 180f; }
+
+    static float Num(object o) { return Convert.ToSingle(o); }
+
+    static object Mix(object a, object b, float k)
+    {
+        if (a is float) return (float)a + ((float)b - (float)a) * k;
+        if (a is Color) return Color.Lerp((Color)a, (Color)b, k);
+        return Vector3.LerpUnclamped((Vector3)a, (Vector3)b, k);
+    }
+
+    static float Distance(object a, object b) { return a is float ? Math.Abs((float)b - (float)a) : Vector3.Distance((Vector3)a, (Vector3)b); }
+
+    // The vector (or a Transform's position) under `key`, or the base with any of "x", "y", "z" given replaced.
+    static Vector3 Pick(Hashtable args, string key, Vector3 v)
+    {
+        if (args.Contains(key)) return args[key] is Transform ? ((Transform)args[key]).position : (Vector3)args[key];
+        if (args.Contains("x")) v.x = Num(args["x"]);
+        if (args.Contains("y")) v.y = Num(args["y"]);
+        if (args.Contains("z")) v.z = Num(args["z"]);
+        return v;
+    }
+
+    static float PathLength(List<Vector3> points)
+    {
+        float sum = 0f;
+        for (int i = 1; i < points.Count; i++) sum += Vector3.Distance(points[i - 1], points[i]);
+        return sum;
+    }
+
+    static Vector3 PathPoint(List<Vector3> points, float along)
+    {
+        for (int i = 1; i < points.Count; i++)
+        {
+            float leg = Vector3.Distance(points[i - 1], points[i]);
+            if (along <= leg && leg > 0f) return Vector3.LerpUnclamped(points[i - 1], points[i], along / leg);
+            along -= leg;
+        }
+        return points[points.Count - 1];
+    }
+
+    static void Each(GameObject g, Action<GameObject> act)
+    {
+        act(g);
+        for (int i = 0; i < g.transform.childCount; i++) Each(g.transform.GetChild(i).gameObject, act);
+    }
+
+    // The colour a tint acts on: a renderer's material colour, else a UI graphic's colour.
+    static Color GetColor(GameObject g)
+    {
+        Renderer r = g.GetComponent<Renderer>();
+        Graphic ui = g.GetComponent<Graphic>();
+        return r != null ? r.material.color : ui != null ? ui.color : Color.white;
+    }
+
+    static void SetColor(GameObject g, Color c)
+    {
+        Renderer r = g.GetComponent<Renderer>();
+        Graphic ui = g.GetComponent<Graphic>();
+        if (r != null) r.material.color = c;
+        else if (ui != null) ui.color = c;
     }
 }
