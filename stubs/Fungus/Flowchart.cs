@@ -33,7 +33,7 @@ namespace Fungus
         {
             Block block = FindBlock(blockName);
             if (gameObject.activeInHierarchy) block.StartExecution();
-            else Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
+            else Debug.LogError("ExecuteBlock on inactive flowchart " + name);
             return true;
         }
 

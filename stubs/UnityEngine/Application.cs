@@ -23,8 +23,6 @@ namespace UnityEngine
     public static class Cursor
     {
         public static bool visible = true;
-        internal static Texture2D texture;
-        internal static Vector2 hotspot;
-        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { Cursor.texture = texture; Cursor.hotspot = hotspot; }
+        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { }
     }
 }

@@ -31,7 +31,6 @@ namespace UnityEngine
             Application.targetFrameRate = -1;
             QualitySettings.vSyncCount = 1;
             Cursor.visible = true;
-            Cursor.SetCursor(null, Vector2.zero, CursorMode.Auto);
             if (!keepFiles)
                 foreach (FileSystemInfo f in new DirectoryInfo(DataPath).GetFileSystemInfos())
                 {

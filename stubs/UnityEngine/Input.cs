@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum KeyCode { None, Space, UpArrow, DownArrow, C, F, M, F1, F2, F3, F4, F5, F6, F7, Mouse0 }
+    public enum KeyCode { None, Space, UpArrow, DownArrow, C, M, F1, F2, F3, F4, F5, F6, F7, Mouse0 }
 
     public static class Input
     {

@@ -33,7 +33,7 @@ namespace UnityEngine
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
             if (go == null) return;
             if (go.transform.parent == null) go.keep = true;
-            else Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects.");
+            else Debug.LogWarning("DontDestroyOnLoad: " + go.name + " is not a root object");
         }
         public static Object FindObjectOfType(Type type)
         {

@@ -115,7 +115,6 @@ namespace UnityEngine.Playables
 
         public static explicit operator ScriptPlayable<T>(Playable playable)
         {
-            if (playable.node != null && !(playable.node.behaviour is T)) throw new System.InvalidCastException("Playable is not a ScriptPlayable<" + typeof(T).Name + ">");
             return new ScriptPlayable<T> { node = playable.node };
         }
     }

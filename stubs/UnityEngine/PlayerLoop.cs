@@ -144,10 +144,9 @@ namespace UnityEngine
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            if (routine == null) throw new NullReferenceException("routine is null");
             if (!owner.gameObject.activeInHierarchy)
             {
-                Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
+                Debug.LogError("StartCoroutine on inactive object " + owner.name);
                 return null;
             }
             Coroutine c = new Coroutine { owner = owner, routine = routine };
@@ -249,9 +248,7 @@ namespace UnityEngine
 
         internal static Object Clone(Object original)
         {
-            if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
-            GameObject source = original as GameObject ?? (original as Component)?.gameObject;
-            if (source == null) throw new NotSupportedException("Instantiate of " + original.GetType().Name);
+            GameObject source = original as GameObject ?? ((Component)original).gameObject;
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
             GameObject root = Build(source, null, map);
             root.name = source.name + "(Clone)";
@@ -297,9 +294,9 @@ namespace UnityEngine
             for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(Transform) && t != typeof(object); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(All))
                 {
-                    if (f.IsInitOnly || f.IsLiteral) continue;
+                    if (f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
                     bool engine = t.Assembly == typeof(Object).Assembly;
-                    if (!engine && (f.IsDefined(typeof(NonSerializedAttribute), false) || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || !Serialized(f.FieldType))) continue;
+                    if (!engine && (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || !Serialized(f.FieldType))) continue;
                     f.SetValue(to, Remap(f.GetValue(from), map));
                 }
         }

@@ -48,7 +48,7 @@ namespace UnityEngine
     public class Renderer : Component
     {
         Material mat;
-        bool instanced;
+        [NonSerialized] bool instanced;
         public int sortingOrder;
 
         // The first read gives this renderer its own copy of the shared material, as the engine does.

@@ -21,7 +21,6 @@ namespace UnityEngine
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (p == parentTransform) return;
-            for (Transform t = p; t != null; t = t.parentTransform) if (t == this) throw new InvalidOperationException("SetParent would make a cycle");
             bool was = gameObject.activeInHierarchy;
             Vector3 pos = position, scale = lossyScale;
             Quaternion rot = rotation;

@@ -43,15 +43,15 @@ namespace UnityEngine.UI
     {
         public class ToggleEvent : UnityEvent<bool> { }
         public ToggleEvent onValueChanged = new ToggleEvent();
-        bool m_IsOn;
+        bool on;
 
         public bool isOn
         {
-            get { return m_IsOn; }
+            get { return on; }
             set
             {
-                if (m_IsOn == value) return;
-                m_IsOn = value;
+                if (on == value) return;
+                on = value;
                 onValueChanged.Invoke(value);
             }
         }
@@ -62,16 +62,16 @@ namespace UnityEngine.UI
         public class SliderEvent : UnityEvent<float> { }
         public SliderEvent onValueChanged = new SliderEvent();
         public float minValue, maxValue = 1f;
-        float m_Value;
+        float current;
 
         public float value
         {
-            get { return m_Value; }
+            get { return current; }
             set
             {
                 float v = Math.Clamp(value, Math.Min(minValue, maxValue), Math.Max(minValue, maxValue));
-                if (m_Value == v) return;
-                m_Value = v;
+                if (current == v) return;
+                current = v;
                 onValueChanged.Invoke(v);
             }
         }
@@ -87,17 +87,17 @@ namespace UnityEngine.UI
         public class DropdownEvent : UnityEvent<int> { }
         public DropdownEvent onValueChanged = new DropdownEvent();
         public List<OptionData> options = new List<OptionData>();
-        int m_Value;
+        int current;
 
         // As the engine does: ignored when unchanged or when there are no options.
         public int value
         {
-            get { return m_Value; }
+            get { return current; }
             set
             {
-                if (value == m_Value || options.Count == 0) return;
-                m_Value = Math.Clamp(value, 0, options.Count - 1);
-                onValueChanged.Invoke(m_Value);
+                if (value == current || options.Count == 0) return;
+                current = Math.Clamp(value, 0, options.Count - 1);
+                onValueChanged.Invoke(current);
             }
         }
     }
