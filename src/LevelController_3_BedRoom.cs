@@ -574,6 +574,7 @@ public class LevelController_3_BedRoom : MonoBehaviour
             yield return new WaitForEndOfFrame();
         }
         BlackBg.GetComponent<BoxCollider2D>().enabled = true;
+        GameController._instance.IsBoxOpened = true;
     }
     public void OnGetPlanPaper()
     {

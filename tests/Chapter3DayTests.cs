@@ -644,6 +644,14 @@ public class DayBedRoomTests : Chapter3DayTest
         Host.Run(0.35f);
         Assert.False(room.Box_CloseUp.activeSelf);
         Assert.Equal(LevelController_3_BedRoom.GameState.Explore, room.state);
+
+        // Back from the living room, the box is still open and its lock gone.
+        Click("ToLivingRoom");
+        room.ToLivingRoom();
+        Host.Frame();
+        BedRoom();
+        Assert.True(room.Box_Open.activeSelf);
+        Assert.False(room.Box_Close.activeSelf || room.Box_Lock.activeSelf);
     }
 
     [Fact]
