@@ -1,10 +1,18 @@
 using System;
+using System.IO;
 using System.Reflection;
 using UnityEngine;
 
 // The host's part of a scene in tests: a fresh engine for each test, and components made as a scene holds them.
 public abstract class GameTest
 {
+    // The tests' own data folder, never a player's saves, removed when the run ends.
+    static GameTest()
+    {
+        Host.DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+        AppDomain.CurrentDomain.ProcessExit += (sender, e) => Directory.Delete(Host.DataPath, true);
+    }
+
     protected GameTest()
     {
         Host.Reset();

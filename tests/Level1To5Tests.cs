@@ -147,6 +147,7 @@ public class Level2Tests : Chapter1LevelTest
             l.BoyChatBubble.AddComponent<Text>();
             l.GirlChatBubble.AddComponent<Text>();
             l.ChatView.AddComponent<ScrollRect>().verticalNormalizedPosition = 1;
+            l.ChatContent.transform.SetParent(l.ChatView.transform, false);
             l.ChatButton.AddComponent<Image>();
             l.FriendCircleButton.AddComponent<Image>();
             l.FriendCircles = new[] { new GameObject("Post").AddComponent<Image>() };
@@ -206,8 +207,10 @@ public class Level2Tests : Chapter1LevelTest
         level.OnChatButtonPressed();
         Assert.True(level.ChatView.activeSelf && menu.gameObject.activeSelf);
         Pick(level, 1, 1);
-
+        // The next replies arrive while the feed is open, into the hidden chat.
+        level.OnFriendButtonPressed();
         menu = WaitMenu(level, 4);
+        level.OnChatButtonPressed();
         Assert.Equal(new[] { "Answer1", "Answer2", "Answer3", "Answer4" }, menu.Options.Select(o => o.targetBlock.BlockName));
         Assert.Equal("fr: Level2.movie4", menu.Options[3].text);
         Pick(level, 4, 4);

@@ -51,9 +51,9 @@ namespace UnityEngine
         }
         static void Collect<T>(GameObject go, bool includeInactive, List<T> list)
         {
-            if (!includeInactive && !go.activeInHierarchy) return;
             foreach (Component c in go.components) if (!c.destroyed && c is T) list.Add((T)(object)c);
-            foreach (Transform child in go.trans.children.ToArray()) Collect(child.gameObject, includeInactive, list);
+            foreach (Transform child in go.trans.children.ToArray())
+                if (includeInactive || child.gameObject.activeInHierarchy) Collect(child.gameObject, includeInactive, list);
         }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }

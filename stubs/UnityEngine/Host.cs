@@ -6,7 +6,8 @@ namespace UnityEngine
 {
     public static class Host
     {
-        public static readonly string DataPath = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "host-" + Guid.NewGuid().ToString("N"))).FullName;
+        // One folder per user, the same on every run, as the engine's; tests point it at a folder of their own.
+        public static string DataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Game");
         public static Vector3 MousePosition;
         internal static event Action Resetting;
 
@@ -32,7 +33,7 @@ namespace UnityEngine
             QualitySettings.vSyncCount = 1;
             Cursor.visible = true;
             if (!keepFiles)
-                foreach (FileSystemInfo f in new DirectoryInfo(DataPath).GetFileSystemInfos())
+                foreach (FileSystemInfo f in Directory.CreateDirectory(DataPath).GetFileSystemInfos())
                 {
                     if (f is DirectoryInfo) ((DirectoryInfo)f).Delete(true);
                     else f.Delete();
