@@ -6,8 +6,10 @@ namespace UnityEngine
 {
     public static class Host
     {
-        // One folder per user, the same on every run, as the engine's; tests point it at a folder of their own.
-        public static string DataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Game");
+        // One folder per user, the same on every run, as the engine's (made on first use, so not verified here);
+        // tests point it at a folder of their own.
+        public static string DataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData,
+            Environment.SpecialFolderOption.DoNotVerify), "Game");
         public static Vector3 MousePosition;
         internal static event Action Resetting;
 
