@@ -71,8 +71,8 @@ public class ClockController_29 : MonoBehaviour {
 		hour = (hour + min / 60) % 24;
 		min %= 60;
 
-		bool bIsAm = true;
-		// The default 14:32 shows "02:32" with PM.
+		bool bIsAm = hour < 12;
+		// The default 14:32 shows "02:32" with PM, and noon "12:00" with PM.
 		if (hour >= 13) {
 			hour -= 12;
 			bIsAm = false;

@@ -267,7 +267,8 @@ public class LevelController_2 : MonoBehaviour
         IsWaitingAnswer = true;
 
 
-        menudialog.GetComponent<MenuDialog>().SetActive(true);
+        // Over the feed the menu stays hidden until the chat is shown again.
+        menudialog.GetComponent<MenuDialog>().SetActive(viewstate == ViewState.ChatView);
         if (IsMeetFriendCircle)
         {
             menudialog.GetComponent<MenuDialog>().Clear();
@@ -317,7 +318,7 @@ public class LevelController_2 : MonoBehaviour
     IEnumerator WaitForBoyAnswer(string menu1, string menu2, string chatcontent1, string chatcontent2 )
     {
         IsWaitingAnswer = true;
-        menudialog.GetComponent<MenuDialog>().SetActive(true);
+        menudialog.GetComponent<MenuDialog>().SetActive(viewstate == ViewState.ChatView);
         menudialog.GetComponent<MenuDialog>().Clear();
         menudialog.GetComponent<MenuDialog>().AddOption(menu1, true, false, mainflow.FindBlock("Answer1"));
         menudialog.GetComponent<MenuDialog>().AddOption(menu2, true, false, mainflow.FindBlock("Answer2"));
@@ -348,7 +349,7 @@ public class LevelController_2 : MonoBehaviour
     IEnumerator WaitForBoyAnswer(string menu1, string chatcontent1)
     {
         IsWaitingAnswer = true;
-        menudialog.GetComponent<MenuDialog>().SetActive(true);
+        menudialog.GetComponent<MenuDialog>().SetActive(viewstate == ViewState.ChatView);
         menudialog.GetComponent<MenuDialog>().Clear();
         menudialog.GetComponent<MenuDialog>().AddOption(menu1, true, false, mainflow.FindBlock("Answer1"));
 

@@ -59,6 +59,9 @@ public class LevelController_210 : MonoBehaviour
 
     private delegate void ExtraHandle();
 
+    // The running item sequence, so that the break-up can stop it.
+    IEnumerator m_MainHandle;
+
     //初始化
     private void DefaultStartHandle()
     {
@@ -174,7 +177,7 @@ public class LevelController_210 : MonoBehaviour
 
     public void OnForeSayDone()
     {
-        StartCoroutine(MainHandle());
+        StartCoroutine(m_MainHandle = MainHandle());
     }
 
     public void LoadDataFromGameControl()
@@ -294,7 +297,7 @@ public class LevelController_210 : MonoBehaviour
 
     public void StartBreakUpLine()
     {
-        StopCoroutine(MainHandle());
+        StopCoroutine(m_MainHandle);
         StartCoroutine(BreakUpHandle());
     }
 

@@ -196,6 +196,9 @@ public class LevelController_26 : MonoBehaviour {
             }
             yield return new WaitForEndOfFrame();
         }
+        // The items left unclicked leave the round with it.
+        foreach (ItemClickTrigger_26 item in items)
+            item.SetCanClick(false);
     }
 
     /// <summary>

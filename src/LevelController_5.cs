@@ -28,8 +28,8 @@ public class LevelController_5: MonoBehaviour
     {
         // Starts both hand sprites fully transparent so the end sequence can fade them in to
         // white.
-        iTween.ColorUpdate(HandBackGround, new Color(1, 1, 1, 0), 1.0f);
-        iTween.ColorUpdate(Hand, new Color(1, 1, 1, 0), 1.0f);
+        iTween.ColorUpdate(HandBackGround, new Color(1, 1, 1, 0), 0);
+        iTween.ColorUpdate(Hand, new Color(1, 1, 1, 0), 0);
     }
 
 

@@ -254,9 +254,9 @@ public class LevelController_6 : MonoBehaviour
 
         //通关判断
         bool IsEnd = false;
-        // Only pairs 3, 4 and 5 decide the end; pairs 0 to 2 are optional. At least six points per
-        // group are required.
-        if (IsMatchUpDone[3] && IsMatchUpDone[4] && IsMatchUpDone[5])
+        // Only pairs 3, 4 and 5 decide the end, on the match of the last of them; pairs 0 to 2 are
+        // optional. At least six points per group are required.
+        if (IsMatchUpDone[3] && IsMatchUpDone[4] && IsMatchUpDone[5] && Int_PointAlreadyBeSelected_Id >= 3)
         {
             IsEnd = true;
         }

@@ -446,6 +446,19 @@ public class Level210Tests : Chapter2LateTest
         Assert.Equal(10, GameController._instance.Chapter2EndLevel);
     }
 
+    [Fact]
+    public void BreakingUpAtTheLastItemEndsTheItemHuntWithoutItsSuccess()
+    {
+        Build();
+        Click("photo");
+        Click("Calendar2");
+        Host.Click(GameObject.Find("cup"));
+        level.StartBreakUpLine();
+        level.TalkDone();
+        Host.Run(6f);
+        Assert.Equal(0, Ran("SucessBlock"));
+    }
+
     // The player reaches the fleeing button with the cursor; it runs off to its next spot.
     void Chase(Vector3 spot)
     {

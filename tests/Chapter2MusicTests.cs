@@ -534,7 +534,7 @@ public class Level26Tests : Chapter2MusicTest
         level = Level<LevelController_26>();
         ItemClickTrigger_26[] first = Items(level.ObjContainer1, "cup", "Calender1", "Calender1", "book");
         level.Calendar1_Objs = new[] { first[1], first[2] };
-        Items(level.ObjContainer2, "a2", "b2", "c2", "d2");
+        Items(level.ObjContainer2, "a2", "b2", "c2", "d2", "e2");
         Items(level.ObjContainer3, "a3", "b3", "c3", "d3", "e3");
         Items(level.ObjContainer4, "a4", "b4");
         level.Calendar2_Objs = level.Phone1_Objs = level.Phone2_Objs = new ItemClickTrigger_26[0];
@@ -583,6 +583,9 @@ public class Level26Tests : Chapter2MusicTest
             Assert.Equal(0, Ran("SucessBlock"));
             Host.Run(name == "d2" || name == "e3" ? 4.1f : 0.1f);
         }
+        // An item its round did not need stays out of the later rounds.
+        Host.Click(GameObject.Find("e2"));
+        Assert.Equal(0, Ran("e2"));
         Pick("b4");
         Host.Frame();
         Assert.Equal(1, Ran("SucessBlock"));
