@@ -288,6 +288,8 @@ public class LevelController_31 : MonoBehaviour {
         if (!IsWaitingPowerOff)
         {
             allBlack.SetActive(true);
+            // The cover was faded out at the start, so it is made opaque again.
+            iTween.ColorUpdate(allBlack, Color.black, 0f);
         }
         else
         {

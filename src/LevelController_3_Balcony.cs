@@ -316,8 +316,9 @@ public class LevelController_3_Balcony : MonoBehaviour {
         {
             yield return new WaitForEndOfFrame(); // wait for talk done
         }
-        MyColorTo(BlackBg, new Color(1.0f, 1.0f, 1.0f, 1.0f), 0);
-        // Two frames let the zero-time tween apply before the object is deactivated.
+        MyColorTo(BlackBg, new Color(1.0f, 1.0f, 1.0f, 0.0f), 0);
+        // Two frames let the zero-time tween apply before the object is deactivated, so the next
+        // close-up fades it in from transparent.
         yield return new WaitForEndOfFrame();
         yield return new WaitForEndOfFrame();
         BlackBg.SetActive(false);

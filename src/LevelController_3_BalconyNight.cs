@@ -328,13 +328,15 @@ public class LevelController_3_BalconyNight : MonoBehaviour
         // The lit state is stored only after the 2 s switch animation.
         GameController._instance.IsBalconyLightOn = true;
         Controller_CloseUp_Light.SetActive(false);
+        // Room clicks wait from here, though EndCloseUpHandle returns to Explore before the lights.
+        IsWaitingTalk = true;
         yield return StartCoroutine(EndCloseUpHandle(Controller_CloseUp));
         yield return new WaitForSeconds(2);
         MySEController._instance.PlaySE(MySEController.AudioKey.Level31_LightOn, false);
         Whitelighteffect();
         SetAllLight(true);
         yield return new WaitForSeconds(1);
-        // Makes clicks wait for "Controller3". State returns to Explore, but clicks still wait
+        // Keeps clicks waiting for "Controller3". State returns to Explore, but clicks still wait
         // until TalkDone.
         IsWaitingTalk = true;
         mainflow.ExecuteBlock("Controller3");
@@ -508,9 +510,9 @@ public class LevelController_3_BalconyNight : MonoBehaviour
         {
             yield return new WaitForEndOfFrame();
         }
-        // Snaps the backdrop back to opaque white. The two frames let the tween apply before the
-        // object is hidden.
-        MyColorTo(BlackBg, new Color(1, 1, 1, 1), 0);
+        // Snaps the backdrop back to transparent white. The two frames let the tween apply before
+        // the object is hidden, so the next close-up fades it in.
+        MyColorTo(BlackBg, new Color(1, 1, 1, 0), 0);
         yield return new WaitForEndOfFrame();
         yield return new WaitForEndOfFrame();
         BlackBg.SetActive(false);

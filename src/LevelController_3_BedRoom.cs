@@ -249,9 +249,9 @@ public class LevelController_3_BedRoom : MonoBehaviour
         {
             yield return new WaitForEndOfFrame();
         }
-        // The two end-of-frame waits give this zero-time tween a chance to run before the object
-        // is deactivated.
-        MyColorTo(BlackBg, new Color(1, 1, 1, 1), 0f);
+        // The two end-of-frame waits give this zero-time tween to transparent a chance to run
+        // before the object is deactivated, so the next close-up fades it in.
+        MyColorTo(BlackBg, new Color(1, 1, 1, 0), 0f);
         yield return new WaitForEndOfFrame();
         yield return new WaitForEndOfFrame();
 

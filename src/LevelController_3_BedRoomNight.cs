@@ -267,9 +267,9 @@ public class LevelController_3_BedRoomNight : MonoBehaviour
         {
             yield return new WaitForEndOfFrame();
         }
-        // Snaps to opaque with a zero-time tween. The two frame waits let that tween run before
-        // the object is deactivated.
-        MyColorTo(BlackBg, new Color(1f, 1f, 1f, 1f), 0f);
+        // Snaps to transparent with a zero-time tween. The two frame waits let that tween run
+        // before the object is deactivated, so the next close-up fades it in.
+        MyColorTo(BlackBg, new Color(1f, 1f, 1f, 0f), 0f);
         yield return new WaitForEndOfFrame();
         yield return new WaitForEndOfFrame();
         BlackBg.SetActive(false);
@@ -609,6 +609,8 @@ public class LevelController_3_BedRoomNight : MonoBehaviour
     {
         MySEController._instance.PlaySE(MySEController.AudioKey.Level31_OpenLock, false);
         IsWaitingTalk = true;
+        // The backdrop's click stays off until the pen is granted, past the BoxOpen text.
+        BlackBg.GetComponent<BoxCollider2D>().enabled = false;
         MyColorFadeOut(Box_Lock, 1f);
         yield return new WaitForSeconds(1.5f);
         Box_Lock.SetActive(false);

@@ -249,9 +249,9 @@ public class LevelController_3_LivingRoom : MonoBehaviour
         while (IsWaitingTalk) {
             yield return new WaitForEndOfFrame();
         }
-        // Snaps the backdrop opaque and waits two frames so the zero-time tween can apply before
-        // the object is disabled.
-        MyColorTo(BlackBg, new Color(1f, 1f, 1f, 1f),0f);
+        // Snaps the backdrop transparent and waits two frames so the zero-time tween can apply
+        // before the object is disabled; the next close-up fades it in again.
+        MyColorTo(BlackBg, new Color(1f, 1f, 1f, 0f),0f);
         yield return new WaitForEndOfFrame();
         yield return new WaitForEndOfFrame();
         BlackBg.SetActive(false);

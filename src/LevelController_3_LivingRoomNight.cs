@@ -89,12 +89,10 @@ public class LevelController_3_LivingRoomNight : MonoBehaviour {
         GiftBox_CloseUp.SetActive(false);
         BlackBg.SetActive(false);
         InitThePassWord();
-        // This must run while both picture containers are still active, because
-        // GetComponentsInChildren skips inactive objects by default. InitGiftBoxState hides the
-        // containers later, so moving this below any SetActive(false) on them would leave these
-        // arrays short or empty.
-        PictureGroupAnime_1 = PictureContainer1.GetComponentsInChildren<Animator>();
-        PictureGroupAnime_2 = PictureContainer2.GetComponentsInChildren<Animator>();
+        // Inactive objects are included: the close-up holding both picture containers is already
+        // hidden here, and InitGiftBoxState hides the containers later.
+        PictureGroupAnime_1 = PictureContainer1.GetComponentsInChildren<Animator>(true);
+        PictureGroupAnime_2 = PictureContainer2.GetComponentsInChildren<Animator>(true);
         // GiftBoxStateNight is stored as an int and cast back here, so BoxState members must keep
         // their order. Inserting or reordering them changes which state a saved value restores.
         boxstate = (BoxState)(GameController._instance.GiftBoxStateNight);
@@ -202,9 +200,9 @@ public class LevelController_3_LivingRoomNight : MonoBehaviour {
         {
             yield return new WaitForEndOfFrame();
         }
-        // BlackBg is snapped to opaque white with a zero-time tween, and two frames pass so iTween
-        // applies it before the object is hidden.
-        MyColorTo(BlackBg, new Color(1, 1, 1, 1), 0f);
+        // BlackBg is snapped to transparent white with a zero-time tween, and two frames pass so
+        // iTween applies it before the object is hidden; the next close-up fades it in.
+        MyColorTo(BlackBg, new Color(1, 1, 1, 0), 0f);
         yield return new WaitForEndOfFrame();
         yield return new WaitForEndOfFrame();
         BlackBg.SetActive(false);

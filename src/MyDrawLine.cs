@@ -88,7 +88,9 @@ public class MyDrawLine : MonoBehaviour
                 myTexture = Paint(new Vector2(pos_x, pos_y), PaintSize, PaintColor, 0, myTexture);
                 MyUpdateTexture(myTexture);
                 // The rebuilt sprite uses a centre pivot and 100 pixels per unit; the source
-                // sprite needs the same or the image shifts.
+                // sprite needs the same or the image shifts. The one rebuilt last frame is destroyed.
+                if (obj.GetComponent<SpriteRenderer>().sprite != OriginSprite)
+                    Destroy(obj.GetComponent<SpriteRenderer>().sprite);
                 obj.GetComponent<SpriteRenderer>().sprite = Sprite.Create(myTexture, new Rect(0, 0, myTexture.width, myTexture.height), new Vector2(0.5f, 0.5f), 100f);
                 bool IsConnected = CheckLineIsDone(StartPosInpixel, EndPosInpixel, myTexture);
                 Debug.Log("IsConnected：" + IsConnected);
@@ -199,9 +201,9 @@ public class MyDrawLine : MonoBehaviour
         Checkpoint_x_max = Mathf.Clamp(Checkpoint_x_max, 0, CheckPointCount_x - 1);
         Checkpoint_y_min = Mathf.Clamp(Checkpoint_y_min, 0, CheckPointCount_y - 1);
         Checkpoint_y_max = Mathf.Clamp(Checkpoint_y_max, 0, CheckPointCount_y - 1);
-        for (int y = Checkpoint_y_min; y < Checkpoint_y_max; y++)
+        for (int y = Checkpoint_y_min; y <= Checkpoint_y_max; y++)
         {
-            for (int x = Checkpoint_x_min; x < Checkpoint_x_max; x++)
+            for (int x = Checkpoint_x_min; x <= Checkpoint_x_max; x++)
             {
                 if (Vector2.Distance(posInSpriteRect, new Vector2(x * CheckPointStep_x, y * CheckPointStep_y)) < LocalPaintSize)
                 {
@@ -316,7 +318,7 @@ public class MyDrawLine : MonoBehaviour
     }
     /// <summary>
     /// Picks the first grid point in the brush window closer than the brush radius minus 0.2 units.
-    /// If none qualifies, it falls back to (0, 0).
+    /// If none qualifies, it falls back to the grid point nearest the position.
     /// </summary>
     void GetCheckPoint(Vector2 PosInWorld, Rect spriteRect, out int Checkpoint_x, out int Checkpoint_y)
     {
@@ -330,11 +332,11 @@ public class MyDrawLine : MonoBehaviour
         Checkpoint_x_max = Mathf.Clamp(Checkpoint_x_max, 0, CheckPointCount_x - 1);
         Checkpoint_y_min = Mathf.Clamp(Checkpoint_y_min, 0, CheckPointCount_y - 1);
         Checkpoint_y_max = Mathf.Clamp(Checkpoint_y_max, 0, CheckPointCount_y - 1);
-        Checkpoint_x = 0;
-        Checkpoint_y = 0;
-        for (int y = Checkpoint_y_min; y < Checkpoint_y_max; y++)
+        Checkpoint_x = Mathf.Clamp(Mathf.RoundToInt(posInSpriteRect.x / CheckPointStep_x), 0, CheckPointCount_x - 1);
+        Checkpoint_y = Mathf.Clamp(Mathf.RoundToInt(posInSpriteRect.y / CheckPointStep_y), 0, CheckPointCount_y - 1);
+        for (int y = Checkpoint_y_min; y <= Checkpoint_y_max; y++)
         {
-            for (int x = Checkpoint_x_min; x < Checkpoint_x_max; x++)
+            for (int x = Checkpoint_x_min; x <= Checkpoint_x_max; x++)
             {
                 if (Vector2.Distance(posInSpriteRect, new Vector2(x * CheckPointStep_x, y * CheckPointStep_y)) < LocalPaintSize - 0.2f)
                 {

@@ -271,6 +271,8 @@ public class Level31Tests : Chapter3DayTest
         Host.Run(4.8f);
         Button("PowerOff");
         Button("HiddenButton");
+        Host.Frame();
+        Assert.Equal(Color.black, level.allBlack.GetComponent<SpriteRenderer>().material.color);
         Host.Run(3.1f);
         Assert.True(level.Message1.activeSelf);
         Assert.Equal(1, Ran("Talk3"));

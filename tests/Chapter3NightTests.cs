@@ -81,6 +81,9 @@ public class NightLivingRoomTests : Chapter3NightTest
             sticks.sticks[i].AddComponent<BoxCollider2D>();
             sticks.sticks[i].AddComponent<CoverStick>();
         }
+        // The close-up holds the picture containers and their animated picture groups.
+        room.PictureContainer1.transform.SetParent(room.GiftBox_CloseUp.transform, false);
+        new GameObject("Pictures1").AddComponent<Animator>().transform.SetParent(room.PictureContainer1.transform, false);
         Host.Frame();
         room.OnForeSayDone();
         Host.Frame();
@@ -182,6 +185,7 @@ public class NightLivingRoomTests : Chapter3NightTest
         Host.Frame();
         Assert.True(room.GiftBox_Cover3.activeSelf);
         Assert.False(room.GiftBox_Cover2.activeSelf);
+        Assert.True(room.PictureContainer1.GetComponentInChildren<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Idle2"));
         Tap("Cover3");
         Host.Run(4.5f);
         Tap("blackbg");
@@ -203,7 +207,9 @@ public class NightBedRoomTests : Chapter3NightTest
     static LevelController_3_BedRoomNight Room()
     {
         LevelController_3_BedRoomNight room = Level<LevelController_3_BedRoomNight>();
+        room.BlackBg.name = "blackbg";
         room.BlackBg.AddComponent<BoxCollider2D>();
+        room.BlackBg.AddComponent<Level3ClickableItem>();
         room.Box_Lock.AddComponent<Animator>();
         Host.Frame();
         room.OnForeSayDone();
@@ -236,7 +242,10 @@ public class NightBedRoomTests : Chapter3NightTest
         Assert.True(room.Box_Open.activeSelf);
         Assert.False(room.Box_Close.activeSelf);
         room.TalkDone();
+        // While the pen fades, the close-up stays.
+        Tap("blackbg");
         Host.Run(1.6f);
+        Assert.True(room.Box_CloseUp.activeSelf);
         Assert.True(Game.Itemlist_IsSelecting(MyItem.ItemIdType.ElectricPen));
         Assert.True(Game.IsBoxOpened);
         Assert.False(room.EletricPen.activeSelf);
@@ -340,7 +349,11 @@ public class NightBalconyTests : Chapter3NightTest
         Assert.Equal(Paint, balcony.DrawLineController.obj.GetComponent<SpriteRenderer>().sprite.texture.GetPixel(245, 145));
         Host.Run(2.1f);
         Assert.True(Game.IsBalconyLightOn);
-        Host.Run(3.5f);
+        // Until the lights' talk is over, the room's hotspots wait.
+        Host.Run(0.5f);
+        Tap("Plant");
+        Assert.Equal(0, Runs(balcony, "Plant"));
+        Host.Run(3f);
         Assert.False(balcony.Darkness.activeSelf);
         Assert.True(balcony.RoomLight.activeSelf);
         Assert.Equal(1, Runs(balcony, "Controller3"));
@@ -351,6 +364,8 @@ public class NightBalconyTests : Chapter3NightTest
     public void StrokesThatLeaveAGapDoNotConnectTheSwitch()
     {
         LevelController_3_BalconyNight balcony = AtTheSwitch();
+        // A fine brush too must join the ends.
+        balcony.DrawLineController.PaintSize = 20;
         Stroke(-2.2f, -1f);
         Stroke(1f, 2.2f);
         Host.Run(3f);

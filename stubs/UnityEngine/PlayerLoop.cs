@@ -207,7 +207,8 @@ namespace UnityEngine
             GameObject go = o as GameObject;
             if (go == null)
             {
-                Component c = (Component)o;
+                Component c = o as Component;
+                if (c == null) { o.destroyed = true; return; }
                 if (c is Transform) { Remove(c.gameObject); return; }
                 MonoBehaviour mb = c as MonoBehaviour;
                 if (mb != null) Silence(mb);
