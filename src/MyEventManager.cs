@@ -179,8 +179,9 @@ public class MyEventManager : MonoBehaviour
 
         if (_instance.eventDictionaryGameObj.TryGetValue(eventName, out calllist))
         {
-            // Handlers run in registration order over the live list, so changes a handler makes
-            // take effect within this loop.
+            // Handlers run in registration order over a copy of the list, so a handler that stops
+            // or starts listening does not make this loop skip or add one.
+            calllist = new List<ListenHandlerGameObj>(calllist);
             for (int i = 0; i < calllist.Count; i++)
             {
                 calllist[i].Invoke(obj);
@@ -195,6 +196,7 @@ public class MyEventManager : MonoBehaviour
 
         if (_instance.eventDictionaryStr.TryGetValue(eventName, out calllist))
         {
+            calllist = new List<ListenHandlerStr>(calllist);
             for (int i = 0; i < calllist.Count; i++)
             {
                 calllist[i].Invoke(str);
@@ -212,6 +214,7 @@ public class MyEventManager : MonoBehaviour
 
         if (_instance.eventDictionary.TryGetValue(eventName, out calllist))
         {
+            calllist = new List<ListenHandler>(calllist);
             for (int i = 0; i < calllist.Count; i++)
             {
                 calllist[i].Invoke();

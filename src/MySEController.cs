@@ -61,8 +61,8 @@ public class MySEController : MonoBehaviour {
 	}
 
     /// <summary>
-    /// Finds an existing instance, else instantiates the MySEcontroller prefab from Resources and
-    /// initialises it at once.
+    /// Finds an existing instance, else instantiates the MySEcontroller prefab from Resources, and
+    /// initialises it at once, even before its Start.
     /// </summary>
     public static MySEController _instance
     {
@@ -74,8 +74,8 @@ public class MySEController : MonoBehaviour {
                 if(!secontroller)
                 {
                     secontroller = (Instantiate(Resources.Load("MySEcontroller")) as GameObject).GetComponent<MySEController>();
-                    secontroller.Init();
                 }
+                secontroller.Init();
             }
 
             return secontroller;
@@ -136,7 +136,9 @@ public class MySEController : MonoBehaviour {
             }
             else
             {
-                audiosource.loop = false;
+                // A loop that is sounding keeps looping under the one-shot.
+                if (!audiosource.isPlaying)
+                    audiosource.loop = false;
                 audiosource.PlayOneShot(SEclips[(int)key]);
             }
             

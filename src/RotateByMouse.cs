@@ -63,6 +63,9 @@ public class RotateByMouse : MonoBehaviour
         else
         {
             IsCanRotate = false;
+            // A drag still held ends here, so the cursor comes back as on release.
+            if (IsMouseOn)
+                StartCoroutine(MouseUpHandle());
             IsMouseOn = false;
         }
     }

@@ -162,8 +162,8 @@ class SteamStatsAndAchievements : MonoBehaviour
 			m_bRequestedStats = bSuccess;
 		}
 
-		//check global stats
-		if(!IsWaitingCallBack)
+		//check global stats, once our own stats have arrived, as Steam asks
+		if(!IsWaitingCallBack && m_bStatsValid)
         {
 			if (!IsGetStatsSucceed)
 			{

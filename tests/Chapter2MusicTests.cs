@@ -327,8 +327,13 @@ public class Level24Tests : Chapter2MusicTest
         Assert.Equal(350, level.JiePaiQi.transform.rotation.eulerAngles.y, 2);
         Host.Hover(level.gaizi);
         Assert.Equal(new Color(1f, 0.6f, 0), level.gaizi.GetComponent<MeshRenderer>().material.GetColor("_OutlineColor"));
+        // A drag on the box is still held when the lid's click ends the turning: the cursor comes back.
+        Host.SetMouseButton(0, true);
+        Host.Click(level.rotateByMouse.gameObject);
         Host.Click(level.gaizi);
         Host.Run(2.2f);
+        Assert.True(Cursor.visible);
+        Host.SetMouseButton(0, false);
         Assert.True(Playing("MusicBox_OpenCover"));
         Assert.Equal(Color.black, level.gaizi.GetComponent<MeshRenderer>().material.GetColor("_OutlineColor"));
         Talk("Talk1", 4);

@@ -4,7 +4,7 @@ using UnityEngine.Playables;
 using UnityEngine.Timeline;
 using Xunit;
 
-// Scene helpers outside the chapters: the camera-target timeline track, the rotation pivot and the sample wheel.
+// Scene helpers outside the chapters: the camera-target timeline track, the event hub, the rotation pivot and the sample wheel.
 public class HelpersTests : GameTest
 {
     [Fact]
@@ -48,6 +48,19 @@ public class HelpersTests : GameTest
         }
         CameraTarget target = Assert.Single(camera.CameraTargets);
         Assert.Same(hero, target.TargetTransform);
+    }
+
+    [Fact]
+    public void AnEventReachesEveryListenerWhenOneStopsListeningAsItRuns()
+    {
+        new GameObject("EventManager").AddComponent<MyEventManager>();
+        int later = 0;
+        MyEventManager.ListenHandler once = null;
+        once = () => MyEventManager.StopListening("Cover2Open", once);
+        MyEventManager.StartListening("Cover2Open", once);
+        MyEventManager.StartListening("Cover2Open", () => later++);
+        MyEventManager.TriggerEvent("Cover2Open");
+        Assert.Equal(1, later);
     }
 
     [Fact]

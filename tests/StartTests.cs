@@ -118,13 +118,17 @@ public class StartTests : GameTest
     public void SoundEffectsPlayOnceOrLoopedAndStop()
     {
         AudioClip[] clips = AddSoundResources();
+        // The scene's own controller plays even before its Start has run.
+        new GameObject("MySEcontroller").AddComponent<MySEController>().SEclips = clips;
         MySEController se = MySEController._instance;
-        AudioSource source = se.GetComponent<AudioSource>();
         se.PlaySE(MySEController.AudioKey.Level1_Step);
+        AudioSource source = se.GetComponent<AudioSource>();
         Assert.True(source.isPlaying);
         Assert.False(source.loop);
         se.PlaySE(MySEController.AudioKey.Level2_WeChat, true);
         Assert.Same(clips[1], source.clip);
+        // A one-shot over the loop leaves it looping.
+        se.PlaySE(MySEController.AudioKey.Level1_Step);
         Assert.True(source.loop);
         se.StopSE();
         Assert.False(source.isPlaying);

@@ -77,6 +77,9 @@ public class SteamTests : GameTest
         int settled = stores;
         Host.Run(0.5f);
         Assert.Equal(settled, stores);
+        // The global totals were asked for once the player's stats had arrived.
+        long total;
+        Assert.True(SteamUserStats.GetGlobalStat("Option1", out total));
     }
 
     [Fact]

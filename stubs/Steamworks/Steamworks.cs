@@ -228,10 +228,11 @@ namespace Steamworks
             return true;
         }
 
-        // The stand-in service knows one player, so a global total is that player's stored value.
+        // The stand-in service knows one player, so a global total is that player's stored value. Before the
+        // player's current stats have arrived the call is invalid and never answers.
         public static SteamAPICall_t RequestGlobalStats(int nHistoryDays)
         {
-            SteamManager c = SteamManager.Client;
+            SteamManager c = Loaded;
             if (c == null) return new SteamAPICall_t();
             return CallResult<GlobalStatsReceived_t>.Post(c, () =>
             {
