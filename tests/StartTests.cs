@@ -121,8 +121,8 @@ public class StartTests : GameTest
         // The scene's own controller plays even before its Start has run.
         new GameObject("MySEcontroller").AddComponent<MySEController>().SEclips = clips;
         MySEController se = MySEController._instance;
-        se.PlaySE(MySEController.AudioKey.Level1_Step);
         AudioSource source = se.GetComponent<AudioSource>();
+        se.PlaySE(MySEController.AudioKey.Level1_Step);
         Assert.True(source.isPlaying);
         Assert.False(source.loop);
         se.PlaySE(MySEController.AudioKey.Level2_WeChat, true);
