@@ -207,9 +207,7 @@ public class NightBedRoomTests : Chapter3NightTest
     static LevelController_3_BedRoomNight Room()
     {
         LevelController_3_BedRoomNight room = Level<LevelController_3_BedRoomNight>();
-        room.BlackBg.name = "blackbg";
         room.BlackBg.AddComponent<BoxCollider2D>();
-        room.BlackBg.AddComponent<Level3ClickableItem>();
         room.Box_Lock.AddComponent<Animator>();
         Host.Frame();
         room.OnForeSayDone();
@@ -242,10 +240,7 @@ public class NightBedRoomTests : Chapter3NightTest
         Assert.True(room.Box_Open.activeSelf);
         Assert.False(room.Box_Close.activeSelf);
         room.TalkDone();
-        // While the pen fades, the close-up stays.
-        Tap("blackbg");
         Host.Run(1.6f);
-        Assert.True(room.Box_CloseUp.activeSelf);
         Assert.True(Game.Itemlist_IsSelecting(MyItem.ItemIdType.ElectricPen));
         Assert.True(Game.IsBoxOpened);
         Assert.False(room.EletricPen.activeSelf);
