@@ -286,10 +286,10 @@ public class LevelController_3_BalconyNight : MonoBehaviour
     /// </summary>
     void OnLineConnected()
     {
-        IsLineConnected = false;
+        IsWaitingLine = false;
     }
 
-    bool IsLineConnected = false;
+    bool IsWaitingLine = false;
 
     IEnumerator ShowControlllerHandle()
     {
@@ -313,8 +313,8 @@ public class LevelController_3_BalconyNight : MonoBehaviour
         // Drawing is enabled only after the talk ends, so strokes made during dialogue never
         // count.
         DrawLineController.SetDrawing(true);
-        IsLineConnected = true;
-        while (IsLineConnected)
+        IsWaitingLine = true;
+        while (IsWaitingLine)
         {
             yield return new WaitForEndOfFrame();
         }
