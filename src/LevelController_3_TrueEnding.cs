@@ -128,15 +128,15 @@ public class LevelController_3_TrueEnding : MonoBehaviour {
         // only when Steam reports that characters were filtered.
         if (IsChina)
         {
-            string tempTest;
-            if (MyFilter(UserBoyName.text, out tempTest))
+            string filteredBoyName;
+            if (MyFilter(UserBoyName.text, out filteredBoyName))
             {
-                UserBoyName.text = tempTest;
+                UserBoyName.text = filteredBoyName;
             }
-            string tempTest2;
-            if (MyFilter(UserGirlName.text, out tempTest2))
+            string filteredGirlName;
+            if (MyFilter(UserGirlName.text, out filteredGirlName))
             {
-                UserGirlName.text = tempTest2;
+                UserGirlName.text = filteredGirlName;
             }
         }
     }
