@@ -444,8 +444,7 @@ public class DuiDuiPeng : MonoBehaviour
                 GameObject newblock = Instantiate(originalBlock);
                 newblock.GetComponent<SpriteRenderer>().sprite = IconSprites[indec];
                 newblock.name = indec.ToString();
-                Vector3 vec3 = OriginPos + i * DisBetweenBlock * Vector3.up + j * DisBetweenBlock * Vector3.right;
-                newblock.transform.position = vec3;
+                newblock.transform.position = OriginPos + i * DisBetweenBlock * Vector3.up + j * DisBetweenBlock * Vector3.right;
                 Blocks[i, j] = newblock;
                 
                 newblock.transform.SetParent(BlockContainer.transform,true);

@@ -56,8 +56,8 @@ public class MyDrawLine : MonoBehaviour
         Bounds bounds = obj.GetComponent<SpriteRenderer>().bounds;
         spriteRect = new Rect(bounds.min, bounds.size);
         CreateCheckPoint(spriteRect);
-        CheckPointStep_x = spriteRect.width / (float)(CheckPointCount_x - 1);
-        CheckPointStep_y = spriteRect.height / (float)(CheckPointCount_y - 1);
+        CheckPointStep_x = spriteRect.width / (CheckPointCount_x - 1);
+        CheckPointStep_y = spriteRect.height / (CheckPointCount_y - 1);
         // End pixels are fixed here; moving StartPos or EndPos later only affects the grid lookup
         // in GetCheckPoint.
         StartPosInpixel = GetPixelPosOnTexture(StartPos.transform.position, spriteRect, myTexture);
