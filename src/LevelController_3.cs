@@ -232,15 +232,15 @@ public class LevelController_3 : MonoBehaviour {
 		Vector3[] poss={top,middle,bottom};
 
 		// The good store takes a random slot and each following store takes the next slot,
-		// wrapping around, so every slot is used exactly once. With 3 slots and v=2, the good
+		// wrapping around, so every slot is used exactly once. With 3 slots and slot=2, the good
 		// store goes to bottom, badstore1 to top and badstore2 to middle.
-		int v=Random.Range(0,poss.Length);
+		int slot=Random.Range(0,poss.Length);
 
-		goodstore1.transform.position=poss[v];
-		v=(v+1)%poss.Length;
-		badstore1.transform.position=poss[v];
-		v=(v+1)%poss.Length;
-		badstore2.transform.position=poss[v];
+		goodstore1.transform.position=poss[slot];
+		slot=(slot+1)%poss.Length;
+		badstore1.transform.position=poss[slot];
+		slot=(slot+1)%poss.Length;
+		badstore2.transform.position=poss[slot];
 
 		goodstore1.GetComponent<Rigidbody2D>().velocity=new Vector2(0,velocity);
 		badstore1.GetComponent<Rigidbody2D>().velocity=new Vector2(0,velocity);
@@ -296,17 +296,17 @@ public class LevelController_3 : MonoBehaviour {
 
 		Vector3[] poss={top,middle,bottom,middlepover,Leftpover};
 
-		int v=Random.Range(0,poss.Length);
+		int slot=Random.Range(0,poss.Length);
 
-		goodstore1.transform.position=poss[v];
-		v=(v+1)%poss.Length;
-		badstore1.transform.position=poss[v];
-		v=(v+1)%poss.Length;
-		badstore2.transform.position=poss[v];
-		v=(v+1)%poss.Length;
-		badstore3.transform.position=poss[v];
-		v=(v+1)%poss.Length;
-		badstore4.transform.position=poss[v];
+		goodstore1.transform.position=poss[slot];
+		slot=(slot+1)%poss.Length;
+		badstore1.transform.position=poss[slot];
+		slot=(slot+1)%poss.Length;
+		badstore2.transform.position=poss[slot];
+		slot=(slot+1)%poss.Length;
+		badstore3.transform.position=poss[slot];
+		slot=(slot+1)%poss.Length;
+		badstore4.transform.position=poss[slot];
 
 		goodstore1.GetComponent<Rigidbody2D>().velocity=new Vector2(0,velocity);
 		badstore1.GetComponent<Rigidbody2D>().velocity=new Vector2(0,velocity);
@@ -363,17 +363,17 @@ public class LevelController_3 : MonoBehaviour {
 
 		Vector3[] poss={top,middle,bottom,middlepover,Leftpover};
 
-		int v=Random.Range(0,poss.Length);
+		int slot=Random.Range(0,poss.Length);
 
-		goodstore1.transform.position=poss[v];
-		v=(v+1)%poss.Length;
-		goodstore2.transform.position=poss[v];
-		v=(v+1)%poss.Length;
-		badstore1.transform.position=poss[v];
-		v=(v+1)%poss.Length;
-		badstore2.transform.position=poss[v];
-		v=(v+1)%poss.Length;
-		badstore3.transform.position=poss[v];
+		goodstore1.transform.position=poss[slot];
+		slot=(slot+1)%poss.Length;
+		goodstore2.transform.position=poss[slot];
+		slot=(slot+1)%poss.Length;
+		badstore1.transform.position=poss[slot];
+		slot=(slot+1)%poss.Length;
+		badstore2.transform.position=poss[slot];
+		slot=(slot+1)%poss.Length;
+		badstore3.transform.position=poss[slot];
 
 		goodstore1.GetComponent<Rigidbody2D>().velocity=new Vector2(0,velocity);
 		badstore1.GetComponent<Rigidbody2D>().velocity=new Vector2(0,velocity);
@@ -432,19 +432,19 @@ public class LevelController_3 : MonoBehaviour {
 
 		Vector3[] poss={top,middle,bottom,middlepover,Leftpover,LeftMiddlepos};
 
-		int v=Random.Range(0,poss.Length);
+		int slot=Random.Range(0,poss.Length);
 
-		goodstore1.transform.position=poss[v];
-		v=(v+1)%poss.Length;
-		goodstore2.transform.position=poss[v];
-		v=(v+1)%poss.Length;
-		badstore1.transform.position=poss[v];
-		v=(v+1)%poss.Length;
-		badstore2.transform.position=poss[v];
-		v=(v+1)%poss.Length;
-		badstore3.transform.position=poss[v];
-		v=(v+1)%poss.Length;
-		goodstore3.transform.position=poss[v];
+		goodstore1.transform.position=poss[slot];
+		slot=(slot+1)%poss.Length;
+		goodstore2.transform.position=poss[slot];
+		slot=(slot+1)%poss.Length;
+		badstore1.transform.position=poss[slot];
+		slot=(slot+1)%poss.Length;
+		badstore2.transform.position=poss[slot];
+		slot=(slot+1)%poss.Length;
+		badstore3.transform.position=poss[slot];
+		slot=(slot+1)%poss.Length;
+		goodstore3.transform.position=poss[slot];
 
 		goodstore1.GetComponent<Rigidbody2D>().velocity=new Vector2(0,velocity);
 		badstore1.GetComponent<Rigidbody2D>().velocity=new Vector2(0,velocity);
@@ -564,10 +564,10 @@ public class LevelController_3 : MonoBehaviour {
 
 		List<GameObject> StoreInCaps=new List<GameObject>{goodstore1,BadStore1,BadStore2};
 
-		foreach(var a in StoreInCaps)
+		foreach(var store in StoreInCaps)
 		{
-			a.GetComponent<StoreController>().IsWaittingPlayerClick=true;
-			a.GetComponent<StoreController>().IsCanClick=true;
+			store.GetComponent<StoreController>().IsWaittingPlayerClick=true;
+			store.GetComponent<StoreController>().IsCanClick=true;
 		}
 
 		int ObjBeClicked_id=0;
@@ -594,10 +594,10 @@ public class LevelController_3 : MonoBehaviour {
 
 		GameObject selectedobj=StoreInCaps[ObjBeClicked_id];
 		StoreInCaps.RemoveAt(ObjBeClicked_id);
-		foreach(var a in StoreInCaps)
+		foreach(var store in StoreInCaps)
 		{
 			// The stores that were not picked are locked so no second choice can be made.
-			a.GetComponent<StoreController>().IsCanClick=false;
+			store.GetComponent<StoreController>().IsCanClick=false;
 		}
 		// The chosen cap flies up 20 units and removes itself when the tween ends.
 		iTween.MoveBy(selectedobj.transform.parent.gameObject,iTween.Hash("y",20,"time",1.0f,"oncomplete","KillSelf","oncompletetarget",selectedobj.transform.parent.gameObject));
@@ -610,12 +610,12 @@ public class LevelController_3 : MonoBehaviour {
 
 		yield return new WaitForSeconds(0.5f);
 
-		foreach(var a in StoreInCaps)
+		foreach(var store in StoreInCaps)
 		{
 			// The Animator is removed before the shrink tween starts, so it can't keep setting the
 			// cap's scale while the cap shrinks and removes itself.
-			Destroy(a.transform.parent.GetComponent<Animator>());
-			iTween.ScaleTo(a.transform.parent.gameObject,iTween.Hash("scale",Vector3.zero,"time",1.0f,"oncomplete","KillSelf","oncompletetarget",a.transform.parent.gameObject));
+			Destroy(store.transform.parent.GetComponent<Animator>());
+			iTween.ScaleTo(store.transform.parent.gameObject,iTween.Hash("scale",Vector3.zero,"time",1.0f,"oncomplete","KillSelf","oncompletetarget",store.transform.parent.gameObject));
 		}
 	}
 
@@ -629,11 +629,11 @@ public class LevelController_3 : MonoBehaviour {
 		List<GameObject> StoreInCaps=new List<GameObject>{goodstore1,BadStore1,BadStore2};
 		Vector3 goodstoreoriginscale=goodstore1.transform.localScale;
 
-		foreach(var a in StoreInCaps)
+		foreach(var store in StoreInCaps)
 		{
-			a.GetComponent<StoreController>().folder=folder;
-			a.GetComponent<StoreController>().IsCanClick=false;
-			a.transform.localScale=new Vector3(0,0,1);
+			store.GetComponent<StoreController>().folder=folder;
+			store.GetComponent<StoreController>().IsCanClick=false;
+			store.transform.localScale=new Vector3(0,0,1);
 		}
 
 		Vector3 startpoint=Camera.main.ViewportToWorldPoint(new Vector3(0.5f,0.5f))+Vector3.up+Vector3.left*1.3f;
@@ -673,10 +673,10 @@ public class LevelController_3 : MonoBehaviour {
 
 		yield return StartCoroutine(CapsMovementHandle(0.7f,8));
 
-		foreach(var a in StoreInCaps)
+		foreach(var store in StoreInCaps)
 		{
-			a.GetComponent<StoreController>().IsWaittingPlayerClick=true;
-			a.GetComponent<StoreController>().IsCanClick=true;
+			store.GetComponent<StoreController>().IsWaittingPlayerClick=true;
+			store.GetComponent<StoreController>().IsCanClick=true;
 		}
 
 		int ObjBeClicked_id=0;
@@ -702,9 +702,9 @@ public class LevelController_3 : MonoBehaviour {
 		GameObject selectedobj=StoreInCaps[ObjBeClicked_id];
 		StoreInCaps.RemoveAt(ObjBeClicked_id);
 
-		foreach(var a in StoreInCaps)
+		foreach(var store in StoreInCaps)
 		{
-			a.GetComponent<StoreController>().IsCanClick=false;
+			store.GetComponent<StoreController>().IsCanClick=false;
 		}
 
 		iTween.MoveBy(selectedobj.transform.parent.gameObject,iTween.Hash("y",20,"time",1.0f,"oncomplete","KillSelf","oncompletetarget",selectedobj.transform.parent.gameObject));
@@ -715,10 +715,10 @@ public class LevelController_3 : MonoBehaviour {
 
 		yield return new WaitForSeconds(0.5f);
 
-		foreach(var a in StoreInCaps)
+		foreach(var store in StoreInCaps)
 		{
-			Destroy(a.transform.parent.GetComponent<Animator>());
-			iTween.ScaleTo(a.transform.parent.gameObject,iTween.Hash("scale",Vector3.zero,"time",1.0f,"oncomplete","KillSelf","oncompletetarget",a.transform.parent.gameObject));
+			Destroy(store.transform.parent.GetComponent<Animator>());
+			iTween.ScaleTo(store.transform.parent.gameObject,iTween.Hash("scale",Vector3.zero,"time",1.0f,"oncomplete","KillSelf","oncompletetarget",store.transform.parent.gameObject));
 		}
 	}
 
@@ -732,11 +732,11 @@ public class LevelController_3 : MonoBehaviour {
 		List<GameObject> StoreInCaps=new List<GameObject>{goodstore1,BadStore1,BadStore2};
 		Vector3 goodstoreoriginscale=goodstore1.transform.localScale;
 
-		foreach(var a in StoreInCaps)
+		foreach(var store in StoreInCaps)
 		{
-			a.GetComponent<StoreController>().folder=folder;
-			a.GetComponent<StoreController>().IsCanClick=false;
-			a.transform.localScale=new Vector3(0,0,1);
+			store.GetComponent<StoreController>().folder=folder;
+			store.GetComponent<StoreController>().IsCanClick=false;
+			store.transform.localScale=new Vector3(0,0,1);
 		}
 
 		Vector3 startpoint=Camera.main.ViewportToWorldPoint(new Vector3(0.5f,0.5f))+Vector3.up+Vector3.left*1.3f;
@@ -779,10 +779,10 @@ public class LevelController_3 : MonoBehaviour {
 
 		yield return StartCoroutine(CapsMovementHandle(0.5f,10));
 
-		foreach(var a in StoreInCaps)
+		foreach(var store in StoreInCaps)
 		{
-			a.GetComponent<StoreController>().IsWaittingPlayerClick=true;
-			a.GetComponent<StoreController>().IsCanClick=true;
+			store.GetComponent<StoreController>().IsWaittingPlayerClick=true;
+			store.GetComponent<StoreController>().IsCanClick=true;
 		}
 
 		int ObjBeClicked_id=0;
@@ -809,9 +809,9 @@ public class LevelController_3 : MonoBehaviour {
 
 		StoreInCaps.RemoveAt(ObjBeClicked_id);
 
-		foreach(var a in StoreInCaps)
+		foreach(var store in StoreInCaps)
 		{
-			a.GetComponent<StoreController>().IsCanClick=false;
+			store.GetComponent<StoreController>().IsCanClick=false;
 		}
 
 		iTween.MoveBy(selectedobj.transform.parent.gameObject,iTween.Hash("y",20,"time",1.0f,"oncomplete","KillSelf","oncompletetarget",selectedobj.transform.parent.gameObject));
@@ -822,10 +822,10 @@ public class LevelController_3 : MonoBehaviour {
 
 		yield return new WaitForSeconds(0.5f);
 
-		foreach(var a in StoreInCaps)
+		foreach(var store in StoreInCaps)
 		{
-			Destroy(a.transform.parent.GetComponent<Animator>());
-			iTween.ScaleTo(a.transform.parent.gameObject,iTween.Hash("scale",Vector3.zero,"time",1.0f,"oncomplete","KillSelf","oncompletetarget",a.transform.parent.gameObject));
+			Destroy(store.transform.parent.GetComponent<Animator>());
+			iTween.ScaleTo(store.transform.parent.gameObject,iTween.Hash("scale",Vector3.zero,"time",1.0f,"oncomplete","KillSelf","oncompletetarget",store.transform.parent.gameObject));
 		}
 	}
 
@@ -840,11 +840,11 @@ public class LevelController_3 : MonoBehaviour {
 		List<GameObject> StoreInCaps=new List<GameObject>{goodstore1,goodstore2,BadStore1,BadStore2};
 		Vector3 goodstoreoriginscale=goodstore1.transform.localScale;
 
-		foreach(var a in StoreInCaps)
+		foreach(var store in StoreInCaps)
 		{
-			a.GetComponent<StoreController>().folder=folder;
-			a.GetComponent<StoreController>().IsCanClick=false;
-			a.transform.localScale=new Vector3(0,0,1);
+			store.GetComponent<StoreController>().folder=folder;
+			store.GetComponent<StoreController>().IsCanClick=false;
+			store.transform.localScale=new Vector3(0,0,1);
 		}
 
 		Vector3 startpoint=Camera.main.ViewportToWorldPoint(new Vector3(0.5f,0.5f))+Vector3.up+Vector3.left*1.3f;
@@ -895,10 +895,10 @@ public class LevelController_3 : MonoBehaviour {
 		StartCoroutine(PopUpObj(XunLeiPopUp,7f));
 		yield return StartCoroutine(CapsMovementHandle(0.5f,14));
 
-		foreach(var a in StoreInCaps)
+		foreach(var store in StoreInCaps)
 		{
-			a.GetComponent<StoreController>().IsWaittingPlayerClick=true;
-			a.GetComponent<StoreController>().IsCanClick=true;
+			store.GetComponent<StoreController>().IsWaittingPlayerClick=true;
+			store.GetComponent<StoreController>().IsCanClick=true;
 		}
 
 		int ObjBeClicked_id=0;
@@ -925,9 +925,9 @@ public class LevelController_3 : MonoBehaviour {
 
 		StoreInCaps.RemoveAt(ObjBeClicked_id);
 
-		foreach(var a in StoreInCaps)
+		foreach(var store in StoreInCaps)
 		{
-			a.GetComponent<StoreController>().IsCanClick=false;
+			store.GetComponent<StoreController>().IsCanClick=false;
 		}
 
 		iTween.MoveBy(selectedobj.transform.parent.gameObject,iTween.Hash("y",20,"time",1.0f,"oncomplete","KillSelf","oncompletetarget",selectedobj.transform.parent.gameObject));
@@ -939,9 +939,9 @@ public class LevelController_3 : MonoBehaviour {
 
 		// Two stores must be picked in this wave, so the stores still left are unlocked again for
 		// a second choice.
-		foreach(var a in StoreInCaps)
+		foreach(var store in StoreInCaps)
 		{
-			a.GetComponent<StoreController>().IsCanClick=true;
+			store.GetComponent<StoreController>().IsCanClick=true;
 		}
 
 		while(true)
@@ -967,9 +967,9 @@ public class LevelController_3 : MonoBehaviour {
 
 		StoreInCaps.RemoveAt(ObjBeClicked_id);
 
-		foreach(var a in StoreInCaps)
+		foreach(var store in StoreInCaps)
 		{
-			a.GetComponent<StoreController>().IsCanClick=false;
+			store.GetComponent<StoreController>().IsCanClick=false;
 		}
 
 		iTween.MoveBy(selectedobj.transform.parent.gameObject,iTween.Hash("y",20,"time",1.0f,"oncomplete","KillSelf","oncompletetarget",selectedobj.transform.parent.gameObject));
@@ -980,10 +980,10 @@ public class LevelController_3 : MonoBehaviour {
 
 		yield return new WaitForSeconds(0.5f);
 
-		foreach(var a in StoreInCaps)
+		foreach(var store in StoreInCaps)
 		{
-			Destroy(a.transform.parent.GetComponent<Animator>());
-			iTween.ScaleTo(a.transform.parent.gameObject,iTween.Hash("scale",Vector3.zero,"time",1.0f,"oncomplete","KillSelf","oncompletetarget",a.transform.parent.gameObject));
+			Destroy(store.transform.parent.GetComponent<Animator>());
+			iTween.ScaleTo(store.transform.parent.gameObject,iTween.Hash("scale",Vector3.zero,"time",1.0f,"oncomplete","KillSelf","oncompletetarget",store.transform.parent.gameObject));
 		}
 
 		// Gives the last cap tweens time to run before MainHandler goes on to GameOver.
@@ -1011,9 +1011,9 @@ public class LevelController_3 : MonoBehaviour {
 
 		for(int i=0;i<changetime;i++)
 		{
-			int ID1=Random.Range(0,caplength);
-			int ID2=Random.Range(0,caplength);
-			yield return ExChangeProcess(ID1,ID2,movetime);
+			int cap1id=Random.Range(0,caplength);
+			int cap2id=Random.Range(0,caplength);
+			yield return ExChangeProcess(cap1id,cap2id,movetime);
 		}
 	}
 
