@@ -77,21 +77,21 @@ public class LevelController_6 : MonoBehaviour
 
     void ScrollCheckHandle()
     {
-        float slider = Input.GetAxis("Mouse ScrollWheel");
-        float minusSlider = 0.2f;
-        float plusSlider = 3;
+        float scroll = Input.GetAxis("Mouse ScrollWheel");
+        float decaySpeed = 0.2f;
+        float scrollSpeed = 3;
 
         // Scrolling raises zoomFactor by 3 per second and idling lowers it by 0.2 per second,
         // never below 0.
         if (zoomFactor < 1.0f)
         {
-            if (slider != 0)
+            if (scroll != 0)
             {
-                zoomFactor += plusSlider * Time.deltaTime;
+                zoomFactor += scrollSpeed * Time.deltaTime;
             }
             else
             {
-                zoomFactor -= minusSlider * Time.deltaTime;
+                zoomFactor -= decaySpeed * Time.deltaTime;
             }
 
             if (zoomFactor < 0)
@@ -104,9 +104,9 @@ public class LevelController_6 : MonoBehaviour
             // Once full it stays at 1 until the wheel scrolls down, which drops it just below 1
             // and restarts the decay.
             zoomFactor = 1.0f;
-            if (slider < 0)
+            if (scroll < 0)
             {
-                zoomFactor -= plusSlider * Time.deltaTime;
+                zoomFactor -= scrollSpeed * Time.deltaTime;
             };
         }
 
