@@ -86,7 +86,7 @@ public class LevelController_10 : MonoBehaviour {
     private void JudgeEnding()
     {
         int score = 0;
-        int BadEndingTotalScore = 8;
+        int GoodEndingTotalScore = 8;
         int PerfectEndingTotalScore = 15;
         score = 0;
         if (GameController._instance.IsChapter1_Success)
@@ -126,7 +126,7 @@ public class LevelController_10 : MonoBehaviour {
         {
             Ending = EndingType.PE;
         }
-        else if (score >= BadEndingTotalScore)
+        else if (score >= GoodEndingTotalScore)
         {
             Ending = EndingType.GE;
         } else

@@ -299,8 +299,8 @@ public class LevelController_8 : MonoBehaviour
     {
         // '/' marks bubble breaks: a text with two slashes gives three boy bubbles, each 2 seconds
         // after the last.
-        string[] cs = content.Split('/');
-        foreach (string s in cs)
+        string[] contents = content.Split('/');
+        foreach (string s in contents)
         {
             yield return new WaitForSeconds(waitTime);
             AddTalkBubble(s, BubbleType.BoyBubble);
