@@ -50,7 +50,6 @@ public class FolderController : MonoBehaviour
     public void UpdatescoreUI()
     {
         // Shown as, for example, "3 / 5".
-        string context = score.ToString() + " / " + maxscore.ToString();
-        scoretext.text = context;
+        scoretext.text = score.ToString() + " / " + maxscore.ToString();
     }
 }

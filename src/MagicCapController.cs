@@ -12,10 +12,10 @@ public class MagicCapController : MonoBehaviour
     /// <summary>
     /// 开始操作
     /// </summary>
-    /// <param name="num">0/1/2/3 对应 5/7/8/10次</param>
-    public void ExchangeBegin(int num)
+    /// <param name="difficulty">0/1/2/3 对应 5/7/8/10次</param>
+    public void ExchangeBegin(int difficulty)
     {
-        switch (num)
+        switch (difficulty)
         {
             case 0:
                 StartCoroutine(CapsMovementHandle(1.0f, 5));
