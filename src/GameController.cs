@@ -133,27 +133,27 @@ public class GameController : MonoBehaviour
     /// </summary>
     public void UnLockAlbum(int chapter, int id)
     {
-        bool IsNewbool = false;
+        bool IsNew = false;
         switch (chapter)
         {
             case 1:
-                IsNewbool = !Chapter1_AlbumState[id];
+                IsNew = !Chapter1_AlbumState[id];
                 Chapter1_AlbumState[id] = true;
                 break;
             case 2:
-                IsNewbool = !Chapter2_AlbumState[id];
+                IsNew = !Chapter2_AlbumState[id];
                 Chapter2_AlbumState[id] = true;
                 break;
             case 3:
-                IsNewbool = !Chapter3_AlbumState[id];
+                IsNew = !Chapter3_AlbumState[id];
                 Chapter3_AlbumState[id] = true;
                 break;
             default:
-                IsNewbool = true;
+                IsNew = true;
                 break;
         }
 
-        if (IsNewbool)
+        if (IsNew)
         {
             // Values are set first, then ManualySave writes them out.
             SaveAlbumData();
@@ -487,10 +487,10 @@ public class GameController : MonoBehaviour
     /// </summary>
     public void SelectNextItem(bool IsRight)
     {
-        int X = 0;
+        int steps = 0;
         do
         {
-            if (X > Itemlist.Count)
+            if (steps > Itemlist.Count)
             {
                 ItemSelected_Id = 0;
                 return;
@@ -505,7 +505,7 @@ public class GameController : MonoBehaviour
                 ItemSelected_Id = ItemSelected_Id - 1 + Itemlist.Count;
             }
 
-            X++;
+            steps++;
             ItemSelected_Id = ItemSelected_Id % (Itemlist.Count);
         } while (!Itemlist[ItemSelected_Id].IsHave);
     }

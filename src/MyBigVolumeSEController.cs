@@ -73,22 +73,22 @@ public class MyBigVolumeSEController : MonoBehaviour
     {
         // Two linear pieces in dB: 0 gives -60, 0.25 gives -30, 0.5 gives 0, 1 gives +10.
         float t = GameController._instance.volume_soundeffect;
-        float a = 0;
+        float volumeDb = 0;
         if (GameController._instance.volume_soundeffect < 0.5f)
         {
            
 
-            a = Mathf.Lerp(-60, 0, t * 2);
+            volumeDb = Mathf.Lerp(-60, 0, t * 2);
 
         }
         else
         {
 
-             a = Mathf.Lerp(0, 10, (t - 0.5f) * 2);
+             volumeDb = Mathf.Lerp(0, 10, (t - 0.5f) * 2);
 
         }
 
-        mixer.SetFloat("Volume", a);
+        mixer.SetFloat("Volume", volumeDb);
 
     }
 

@@ -63,7 +63,7 @@ public class MyEventManager : MonoBehaviour
 
     public delegate void ListenHandler();
     public delegate void ListenHandlerStr(string str);
-    public delegate void ListenHandlerGameObj(GameObject str);
+    public delegate void ListenHandlerGameObj(GameObject obj);
     /// <summary>
     /// A handler is added once per event name; registering the same delegate again is ignored.
     /// </summary>
