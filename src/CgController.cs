@@ -168,10 +168,10 @@ public class CgController : MonoBehaviour {
 
     public void SaveCgToDisk() {
         #region 目标文件夹
-        DirectoryInfo Folder = new DirectoryInfo(Application.dataPath);
+        DirectoryInfo dataFolder = new DirectoryInfo(Application.dataPath);
         // Files go to a CG folder beside the data folder; the file name is the clicked button
         // object's name, so equal names overwrite.
-        string folder = Folder.Parent + "/CG/";
+        string folder = dataFolder.Parent + "/CG/";
         #endregion
         // Saving works only while a CG is shown and during the 0.5 s after it closes, since the
         // flag clears late.
@@ -190,9 +190,9 @@ public class CgController : MonoBehaviour {
         // sprite's rect.
         File.WriteAllBytes(path, sprite.texture.EncodeToPNG());
 
-        GameObject tmp = Instantiate(SaveDoneText);
-        tmp.transform.SetParent(transform, false);
-        tmp.GetComponent<Text>().text = LanguageManager.Instance.GetTextValue("Title.SaveDone");
+        GameObject doneText = Instantiate(SaveDoneText);
+        doneText.transform.SetParent(transform, false);
+        doneText.GetComponent<Text>().text = LanguageManager.Instance.GetTextValue("Title.SaveDone");
     }
 
     public void ButtonPressed(int chapter) {
@@ -234,34 +234,34 @@ public class CgController : MonoBehaviour {
     /// Buttons other than the three chapter buttons are left unchanged.
     /// </summary>
     private void MyChangeButtonState(GameObject buttonobj, bool IsActive) {
-        Image tmp = buttonobj.GetComponent<Image>();
+        Image buttonImage = buttonobj.GetComponent<Image>();
         if (buttonobj == Button_Chapter1) {
             if (IsActive) { 
-                tmp.sprite = ButtonSprite_Chapter1_Active;
-                tmp.SetNativeSize();
+                buttonImage.sprite = ButtonSprite_Chapter1_Active;
+                buttonImage.SetNativeSize();
             }
             else {
-                tmp.sprite = ButtonSprite_Chapter1_InActive;
-                tmp.SetNativeSize();
+                buttonImage.sprite = ButtonSprite_Chapter1_InActive;
+                buttonImage.SetNativeSize();
             }
         } else if (buttonobj == Button_Chapter2) {
             if (IsActive) {
-                tmp.sprite = ButtonSprite_Chapter2_Active;
-                tmp.SetNativeSize();
+                buttonImage.sprite = ButtonSprite_Chapter2_Active;
+                buttonImage.SetNativeSize();
             }
             else {
-                tmp.sprite = ButtonSprite_Chapter2_InActive;
-                tmp.SetNativeSize();
+                buttonImage.sprite = ButtonSprite_Chapter2_InActive;
+                buttonImage.SetNativeSize();
             }
         }
         else if (buttonobj == Button_Chapter3) {
             if (IsActive) {
-                tmp.sprite = ButtonSprite_Chapter3_Active;
-                tmp.SetNativeSize();
+                buttonImage.sprite = ButtonSprite_Chapter3_Active;
+                buttonImage.SetNativeSize();
             }
             else {
-                tmp.sprite = ButtonSprite_Chapter3_InActive;
-                tmp.SetNativeSize();
+                buttonImage.sprite = ButtonSprite_Chapter3_InActive;
+                buttonImage.SetNativeSize();
             }
         }
     }

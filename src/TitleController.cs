@@ -290,19 +290,19 @@ public class TitleController : MonoBehaviour {
     private void UIFadeIn(GameObject target) {
         List<MyColorType> colortype = new List<MyColorType>();
         foreach (Transform item in target.GetComponentsInChildren<Transform>()) {
-            Color colortmp = Color.white;
-            bool setbool = false;
+            Color itemColor = Color.white;
+            bool hasColor = false;
             // A Text takes precedence over an Image on the same object.
             if (item.GetComponent<Text>()) {
-                colortmp = item.GetComponent<Text>().color;
-                setbool = true;
+                itemColor = item.GetComponent<Text>().color;
+                hasColor = true;
             } else if (item.GetComponent<Image>()) {
-                colortmp = item.GetComponent<Image>().color;
-                setbool = true;
+                itemColor = item.GetComponent<Image>().color;
+                hasColor = true;
             }
 
-            if (setbool) {
-                colortype.Add(new MyColorType(item.gameObject, colortmp));
+            if (hasColor) {
+                colortype.Add(new MyColorType(item.gameObject, itemColor));
             }
         }
 
