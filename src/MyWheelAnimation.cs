@@ -47,9 +47,9 @@ public class MyWheelAnimation : MonoBehaviour {
 			var car = Cars [i];
 			// Cars are spaced evenly: CarNum 8 gives 45° apart.
 			var angle = (i * (360f / Cars.Length)) + currentRotate;
-			var d = GetVectorByAngle (angle);
+			var direction = GetVectorByAngle (angle);
 			// Radius is scaled by the object's x scale so the cars stay on the scaled rim.
-			car.transform.position = firstpos + Radius * this.gameObject.transform.localScale.x * d;
+			car.transform.position = firstpos + Radius * this.gameObject.transform.localScale.x * direction;
 		}
 	}
 

@@ -3,7 +3,7 @@ using UnityEngine;
 public class ItemClickTrigger : MonoBehaviour
 {
     private bool IsCanClick;
-    private Material m;
+    private Material material;
     public bool IsMouseOverLarge;
     private float LargeScale = 1.01f;
     private float scalespeed = 0.1f;
@@ -15,7 +15,7 @@ public class ItemClickTrigger : MonoBehaviour
     {
         if (GetComponent<MeshRenderer>()!=null)
         {
-            m = GetComponent<MeshRenderer>().material;
+            material = GetComponent<MeshRenderer>().material;
         }
         if (IsMouseOverLarge)
         {
@@ -61,9 +61,9 @@ public class ItemClickTrigger : MonoBehaviour
     public void SetCanClick(bool state)
     {
         IsCanClick = state;
-        if (!state&&m!=null)
+        if (!state&&material!=null)
         {
-            m.SetColor("_OutlineColor",Color.black);
+            material.SetColor("_OutlineColor",Color.black);
         }
     }
 
@@ -71,9 +71,9 @@ public class ItemClickTrigger : MonoBehaviour
     {
         if (IsCanClick)
         {
-            if (m!=null)
+            if (material!=null)
             {
-                m.SetColor("_OutlineColor", SelectedColor);
+                material.SetColor("_OutlineColor", SelectedColor);
             }
             if (IsMouseOverLarge)
             {
@@ -86,9 +86,9 @@ public class ItemClickTrigger : MonoBehaviour
     {
         if (IsCanClick)
         {
-            if (m != null)
+            if (material != null)
             {
-                m.SetColor("_OutlineColor", Color.black);
+                material.SetColor("_OutlineColor", Color.black);
             }
             if (IsMouseOverLarge)
             {
