@@ -102,22 +102,22 @@ public class LevelController_23 : MonoBehaviour
 
         // GetComponentsInChildren includes PathContainer itself, which is removed so only child
         // points form the path.
-        List<Transform> ts = new List<Transform>(PathContainer.transform.GetComponentsInChildren<Transform>());
-        int num = 0;
+        List<Transform> pathPoints = new List<Transform>(PathContainer.transform.GetComponentsInChildren<Transform>());
+        int selfIndex = 0;
         //消除自己
-        for (int i = 0; i < ts.Count; i++)
+        for (int i = 0; i < pathPoints.Count; i++)
         {
-            if (ts[i].gameObject == PathContainer)
+            if (pathPoints[i].gameObject == PathContainer)
             {
-                num = i;
+                selfIndex = i;
                 break;
             }
         }
-        ts.RemoveAt(num);
+        pathPoints.RemoveAt(selfIndex);
         //为了循环
-        ts.Add(ts[0]);
+        pathPoints.Add(pathPoints[0]);
 
-        MelodyPath = ts.ToArray();
+        MelodyPath = pathPoints.ToArray();
 
         //非起始特效全部为透明,看起来就一个人
         MySetNoColor(Boy_Watch);
@@ -167,9 +167,9 @@ public class LevelController_23 : MonoBehaviour
         //等所有自由活动的停止后
         yield return new WaitForSeconds(3f);
         //开始各种消失
-        foreach (var i in Melodies)
+        foreach (var melody in Melodies)
         {
-            iTween.ColorTo(i, new Color(1, 1, 1, 0), 1f);
+            iTween.ColorTo(melody, new Color(1, 1, 1, 0), 1f);
         }
         iTween.ColorTo(GirlOutLine, new Color(1, 1, 1, 0), 3f);
         iTween.ColorTo(Girl, new Color(1, 1, 1, 1), 3f);
@@ -212,9 +212,9 @@ public class LevelController_23 : MonoBehaviour
         Girl.SetActive(false);
         GirlOutLine.SetActive(false);
         //清除音符
-        foreach (var i in Melodies)
+        foreach (var melody in Melodies)
         {
-            i.SetActive(false);
+            melody.SetActive(false);
         }
 
         iTween.ColorUpdate(Boy_Watch, new Color(1, 1, 1, 1f), 0);
@@ -259,9 +259,9 @@ public class LevelController_23 : MonoBehaviour
         while (true)
         {
             bool IsAllClick = true;
-            foreach (var j in newmelodyies)
+            foreach (var melody in newmelodyies)
             {
-                if (j.GetComponent<MelodyController_23>().IsClicked == false)
+                if (melody.GetComponent<MelodyController_23>().IsClicked == false)
                 {
                     IsAllClick = false;
                     break;
@@ -289,15 +289,15 @@ public class LevelController_23 : MonoBehaviour
     {
         //累积点击的数量可以更新剪影
         int clickednum = 0;
-        foreach (var i in Melodies)
+        foreach (var melody in Melodies)
         {
-            if (i.GetComponent<MelodyController_23>().IsClicked)
+            if (melody.GetComponent<MelodyController_23>().IsClicked)
             {
                 clickednum++;
             }
         }
         // For example, 3 of 9 clicked gives a target alpha of 0.1, and all 9 give 0.3.
-        GirlTargetValue = (float)clickednum / (float)NumOfMelody * girlOutLineFinalAlpha;
+        GirlTargetValue = (float)clickednum / NumOfMelody * girlOutLineFinalAlpha;
         float currentValue = GirlOutLine.GetComponent<SpriteRenderer>().color.a;
         // Alpha moves at most 0.04 per second, so going from 0 to 0.3 takes 7.5 s however fast the
         // clicks come.
