@@ -162,10 +162,10 @@ public class LevelController_25 : MonoBehaviour {
         }
     }
 
-    void AddTeachBubble(string t) {
-        GameObject cobj = GameObject.Instantiate(TeachBubbleObj);
-        cobj.transform.SetParent(TeachBubbleCanvas.transform, false);
-        cobj.transform.GetChild(0).GetComponent<Text>().text = t;
+    void AddTeachBubble(string text) {
+        GameObject bubble = GameObject.Instantiate(TeachBubbleObj);
+        bubble.transform.SetParent(TeachBubbleCanvas.transform, false);
+        bubble.transform.GetChild(0).GetComponent<Text>().text = text;
     }
 
     void PlayingMusicHandle() {
@@ -174,20 +174,20 @@ public class LevelController_25 : MonoBehaviour {
 
         // Countdown bubbles appear 3, 2 and 1 s before the note, and the flags limit each bubble
         // to one per note.
-        float f1 = (MusicStartTime + PushButtonTime[PushTimeId]) - 3;
-        float f2 = (MusicStartTime + PushButtonTime[PushTimeId]) - 2;
-        float f3 = (MusicStartTime + PushButtonTime[PushTimeId]) - 1;
+        float mTimeToCount3 = (MusicStartTime + PushButtonTime[PushTimeId]) - 3;
+        float mTimeToCount2 = (MusicStartTime + PushButtonTime[PushTimeId]) - 2;
+        float mTimeToCount1 = (MusicStartTime + PushButtonTime[PushTimeId]) - 1;
 
         if (EducationTime >= 5) {
-            if (!IsTeachDone1 && Time.time > f1) {
+            if (!IsTeachDone1 && Time.time > mTimeToCount3) {
                 AddTeachBubble("3");
                 IsTeachDone1 = true;
             }
-            if (!IsTeachDone2 && Time.time > f2) {
+            if (!IsTeachDone2 && Time.time > mTimeToCount2) {
                 AddTeachBubble("2");
                 IsTeachDone2 = true;
             }
-            if (!IsTeachDone3 && Time.time > f3) {
+            if (!IsTeachDone3 && Time.time > mTimeToCount1) {
                 AddTeachBubble("1");
                 IsTeachDone3 = true;
             }
