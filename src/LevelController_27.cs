@@ -165,14 +165,14 @@ public class LevelController_27 : MonoBehaviour {
 		// Leaves only once the talk is done and wheelPos.x is strictly inside (start + 4.5, start
 		// + 5.5).
 		while (true) {
-			var b = false;
+			var isWheelInPlace = false;
 			var offset = 5f;
 			var wheelmax = wheelPosOringalWorlPos + 0.5f + offset;
 			var wheelmin = wheelPosOringalWorlPos - 0.5f + offset;
 			if (wheelPos.transform.position.x > wheelmin && wheelPos.transform.position.x < wheelmax) {
-				b = true;
+				isWheelInPlace = true;
 			}
-			if (IsWaitingTalk==false && b == true) {
+			if (IsWaitingTalk==false && isWheelInPlace == true) {
 				break;
 			}
 			yield return new WaitForEndOfFrame ();
