@@ -223,11 +223,11 @@ public class LevelController_28 : MonoBehaviour {
 	{
 		yield return new WaitForSeconds (delay);
 		var starttime = Time.time;
-		float turnOnOnePerSec = time / lights.Length;
+		float secondsPerLight = time / lights.Length;
 		int i = 0;
 		while (true) {
 			var t = Time.time - starttime;
-			var checktime = (float)i * turnOnOnePerSec;
+			var checktime = i * secondsPerLight;
 			if (t > checktime) {
 				//turnon
 				lights [i].SetActive (true);
