@@ -141,27 +141,27 @@ public class LevelController_29 : MonoBehaviour {
 
     void MyColorFadeIn(GameObject Container, float time)
     {
-        SpriteRenderer[] temp = Container.GetComponentsInChildren<SpriteRenderer>();
-        foreach (var t in temp)
+        SpriteRenderer[] renderers = Container.GetComponentsInChildren<SpriteRenderer>();
+        foreach (var sr in renderers)
         {
-            iTween.ColorTo(t.gameObject, new Color(1, 1, 1, 1), time);
+            iTween.ColorTo(sr.gameObject, new Color(1, 1, 1, 1), time);
         }
     }
     void MyColorFadeOut(GameObject Container, float time)
     {
-        SpriteRenderer[] temp = Container.GetComponentsInChildren<SpriteRenderer>();
-        foreach (var t in temp)
+        SpriteRenderer[] renderers = Container.GetComponentsInChildren<SpriteRenderer>();
+        foreach (var sr in renderers)
         {
-            iTween.ColorTo(t.gameObject, new Color(1, 1, 1, 0), time);
+            iTween.ColorTo(sr.gameObject, new Color(1, 1, 1, 0), time);
         }
     }
 
     void MyColorUpdate(GameObject Container, Color c)
     {
-        SpriteRenderer[] temp = Container.GetComponentsInChildren<SpriteRenderer>();
-        foreach (var t in temp)
+        SpriteRenderer[] renderers = Container.GetComponentsInChildren<SpriteRenderer>();
+        foreach (var sr in renderers)
         {
-            iTween.ColorUpdate(t.gameObject, c, 0f);
+            iTween.ColorUpdate(sr.gameObject, c, 0f);
         }
     }
 
@@ -245,7 +245,7 @@ public class LevelController_29 : MonoBehaviour {
     IEnumerator ChangeTime(int targethour, int targetmin, float changetime = 5f , int extraday = 5)
     {
         // Extra whole days make the hands spin visibly even when the target is only minutes away.
-        float hourinmin = 24 * 60 * extraday; // add extra 5day
+        float extradayinmin = 24 * 60 * extraday; // add extra 5day
         float starttime = Time.time;
         int originhour, originmin;
         ClockControl.GetTime(out originhour, out originmin);
@@ -254,11 +254,8 @@ public class LevelController_29 : MonoBehaviour {
         int offsetaltogethermin = offsethour * 60 + offsetmin;
         // Example: from 22:00 to 00:11 gives (0 - 22) * 60 + 11 = -1309, plus 7200 for five days =
         // 5891 minutes to add.
-        float totaladdmin = offsetaltogethermin + hourinmin;
-        // Despite its name, this holds a count of hours, which the elapsed minutes are added to
-        // below.
-        int originhourinmin = (int)originhour;
-        float origintotalmin = (float)originmin;
+        float totaladdmin = offsetaltogethermin + extradayinmin;
+        float origintotalmin = originmin;
         float nowmin = origintotalmin;
         // Seeds m_min so frames shown before the tween's first update display the start time.
         m_min = nowmin;
@@ -277,11 +274,11 @@ public class LevelController_29 : MonoBehaviour {
                 break;
             }
             nowmin = m_min;
-            float hour = originhourinmin + nowmin / 60.0f;
+            float hour = originhour + nowmin / 60.0f;
             // Example: start 9:26 with nowmin at 125 gives hour 9 + 2.08 = 11 and minute 5.
             int minute = (int)nowmin % 60;
-            int hourr = (int)hour % 24;
-            ClockControl.ChangeTime(hourr, minute);
+            int clockhour = (int)hour % 24;
+            ClockControl.ChangeTime(clockhour, minute);
             if(nowmin == origintotalmin + totaladdmin)
             {
                 break;
