@@ -137,12 +137,12 @@ public class LevelController_210 : MonoBehaviour
 
         // Inactive children are included because the fake options start hidden and are shown later
         // by FakeOptionPopupRountine.
-        FakeMenu[] FOtemp = FakeOptionContainer.GetComponentsInChildren<FakeMenu>(true);
-        FakeOptions = new GameObject[FOtemp.Length];
+        FakeMenu[] fakeMenus = FakeOptionContainer.GetComponentsInChildren<FakeMenu>(true);
+        FakeOptions = new GameObject[fakeMenus.Length];
 
         for (int i=0;i<FakeOptions.Length;i++)
         {
-            FakeOptions[i] = FOtemp[i].gameObject;
+            FakeOptions[i] = fakeMenus[i].gameObject;
         }
 
         // These sprites start at alpha 0 so their later MyFadeIn goes from transparent to opaque.
@@ -447,11 +447,11 @@ public class LevelController_210 : MonoBehaviour
             yield return new WaitForEndOfFrame();
         }
 
-        var buttontemp = MenuButtonController._instance.Button1;
+        var button = MenuButtonController._instance.Button1;
 
         // iTween calls UpdateButtonPos on this object every frame with the tweened Vector3. The 2
         // s wait below matches the tween time.
-        iTween.ValueTo(this.gameObject, iTween.Hash("from", buttontemp.GetComponent<RectTransform>().localPosition,
+        iTween.ValueTo(this.gameObject, iTween.Hash("from", button.GetComponent<RectTransform>().localPosition,
             "to", EscapePos,
             "time", 2f,
             "easetype", iTween.EaseType.easeOutCubic,
@@ -501,17 +501,17 @@ public class LevelController_210 : MonoBehaviour
         // Effect settings are copied, changed and written back, because they are copies and not
         // references. Grain is 0.86 × value and vignette 0.6 × value. For example, 0.5 gives
         // aberration 0.5, grain 0.43 and vignette 0.3.
-        var a = posteffect.chromaticAberration.settings;
-        a.intensity = value;
-        posteffect.chromaticAberration.settings = a;
+        var aberration = posteffect.chromaticAberration.settings;
+        aberration.intensity = value;
+        posteffect.chromaticAberration.settings = aberration;
 
-        var b = posteffect.grain.settings;
-        b.intensity = 0.86f * value;
-        posteffect.grain.settings = b;
+        var grain = posteffect.grain.settings;
+        grain.intensity = 0.86f * value;
+        posteffect.grain.settings = grain;
 
-        var c = posteffect.vignette.settings;
-        c.intensity = 0.6f * value;
-        posteffect.vignette.settings = c;
+        var vignette = posteffect.vignette.settings;
+        vignette.intensity = 0.6f * value;
+        posteffect.vignette.settings = vignette;
 
 
     }
