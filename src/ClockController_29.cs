@@ -64,7 +64,7 @@ public class ClockController_29 : MonoBehaviour {
 		var deltatime = Time.time - timeStartChange;
 		// True and false alternate every half second, blinking the colon: at 0.7 s it is false, so
 		// a space shows.
-		var flag = (int)(deltatime * 2) % 2 == 0;
+		var bShowColon = (int)(deltatime * 2) % 2 == 0;
 		var result = "";
 		int changeMin = (int)(deltatime)/ 60;
 		min += changeMin;
@@ -87,7 +87,7 @@ public class ClockController_29 : MonoBehaviour {
 			TextDigital_pm.text = "PM";
 		}
 			
-		if (flag) {
+		if (bShowColon) {
 			result = hour.ToString ("D2") + ":" + min.ToString ("D2");
 		} else {
 			result = hour.ToString ("D2") + " " + min.ToString ("D2");
