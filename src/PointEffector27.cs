@@ -6,8 +6,7 @@ public class PointEffector27 : MonoBehaviour {
 	void Update () {
 		//Pointeffector 的位置總會跟著滑鼠走
 
-		Vector3 p = Camera.main.ScreenToWorldPoint (ProMouse.Instance.GetLocalMousePosition());
-		transform.position = p;
+		transform.position = Camera.main.ScreenToWorldPoint (ProMouse.Instance.GetLocalMousePosition());
 		// Reset every frame, so the Inspector value is always overridden with 3.
 		GetComponent<PointEffector2D> ().forceMagnitude = 3f;
 	}
