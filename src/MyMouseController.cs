@@ -64,7 +64,7 @@ public class MyMouseController : MonoBehaviour
     {
         var deltaMove = new Vector2(0, 0);
 
-        var Worldmouse = Camera.main.ScreenToWorldPoint((Vector3)ProMouse.Instance.GetLocalMousePosition());
+        var Worldmouse = Camera.main.ScreenToWorldPoint(ProMouse.Instance.GetLocalMousePosition());
 
         if (IsForceToPos)
         {
@@ -100,20 +100,20 @@ public class MyMouseController : MonoBehaviour
     }
 
     //变速运动
-    public void StartMouseForceToPos(GameObject t, string Eventname, float forcespeed)
+    public void StartMouseForceToPos(GameObject target, string Eventname, float forcespeed)
     {
         IsForceToPos = true;
         IsMoving = true;
-        targetobj = t;
+        targetobj = target;
         MoveSpeed = forcespeed;
         TriggerEventName = Eventname;
     }
 
-    public void StartMouseForceFromPos(GameObject t, string Eventname, float forcespeed)
+    public void StartMouseForceFromPos(GameObject target, string Eventname, float forcespeed)
     {
         IsForceToPos = false;
         IsMoving = true;
-        targetobj = t;
+        targetobj = target;
         MoveSpeed = forcespeed;
     }
 
