@@ -519,14 +519,14 @@ public class LevelController_210 : MonoBehaviour
     IEnumerator FakeOptionPopupRountine()
     {
         //Option
-        float PopPerSec = 0.2f;
+        float PopInterval = 0.2f;
 
         // Options appear 0.2 s apart, so five take 1 s. Null entries still use up their delay.
         foreach(var option in FakeOptions)
         {
             if(option != null)
             option.SetActive(true);
-            yield return new WaitForSeconds(PopPerSec);
+            yield return new WaitForSeconds(PopInterval);
         }
 
     }
@@ -534,13 +534,13 @@ public class LevelController_210 : MonoBehaviour
     IEnumerator FakeOptionFadeOutRountine()
     {
         //Option
-        float PopPerSec = 0.2f;
+        float PopInterval = 0.2f;
 
         foreach (var option in FakeOptions)
         {
             if (option != null)
                 option.GetComponent<FakeMenu>().GetComponent<Animator>().SetBool("IsFade", true);
-            yield return new WaitForSeconds(PopPerSec);
+            yield return new WaitForSeconds(PopInterval);
         }
 
 
