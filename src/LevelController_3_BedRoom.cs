@@ -614,7 +614,7 @@ public class LevelController_3_BedRoom : MonoBehaviour
             "color", c,
             "time", time,
             "easetype", iTween.EaseType.linear
-            ));;
+            ));
     }
     public void LocalazationHandle()
     {
